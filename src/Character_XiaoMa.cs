@@ -1,0 +1,65 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+[RequireComponent(typeof(RawImage))]
+public class Character_XiaoMa : MonoBehaviour, IPointerDownHandler
+{
+    public Texture normalSprite;//正常模式
+    public string thisCharacter;//标记当前角色
+
+    private RawImage thisImage;
+    public static bool IsPlay;
+
+    public void Init(string thisCharacter, Texture normalSprite)
+    {
+        this.thisCharacter = thisCharacter;
+        this.normalSprite = normalSprite;
+        this.thisImage.texture = normalSprite;
+    }
+    private void Awake()
+    {
+        thisImage = GetComponent<RawImage>();
+    }
+
+    public void Close()
+    {
+        this.gameObject.SetActive(false);
+    }
+
+    public void Hide()
+    {
+    }
+
+    public static bool Responding;
+    public void OnPointerDown(UnityEngine.EventSystems.PointerEventData eventData)
+    {
+        //返回的情况
+        if (!Responding)
+        {
+            print("正在播放读音中!");
+            return;
+        }
+        if (GameManage_XiaoMa.instance.wujiuwujiujiu) { return; }
+        if (this.thisCharacter == GameManage_XiaoMa.instance.RightCharacter &&
+            GameManage_XiaoMa.instance.player.GetInteger("SetAnim") == 0 && !IsPlay)
+        {
+            IsPlay = true;
+            GameManage_XiaoMa.instance.PlayAudioClip(GameManage_XiaoMa.instance.AudioClips["anjian"]);
+            this.GetComponent<DOTweenAnimation>().DORestartById("1");
+        }
+        else if (GameManage_XiaoMa.instance.player.GetInteger("SetAnim") == 0 && !IsPlay)
+        {
+            IsPlay = true;
+            transform.GetChild(0).GetComponent<DOTweenAnimation>().DORestartById("1");
+            GameManage_XiaoMa.instance.PlayAudioClip(GameManage_XiaoMa.instance.AudioClips["wrong"]);
+            GameManage_XiaoMa.instance.DoWrongCheck();
+        }
+    }
+
+    public void Wait()
+    {
+        GameManage_XiaoMa.instance.DoRightCheck(this);
+    }
+}

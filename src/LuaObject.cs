@@ -1,0 +1,7 @@
+using UnityEngine;
+using XLua;
+
+public class LuaObject : MonoBehaviour
+{
+    internal static LuaEnv luaEnv = new LuaEnv();
+}
