@@ -5,14 +5,10 @@ using System;
 using System.IO;
 using UnityEngine;
 using Web;
-using Web.UI;
-using Web.UI.ItemData;
-using Web.UI.ShowPage;
 using Sirenix.OdinInspector;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using HK;
 using UnityEngine.Events;
 using IAP;
 

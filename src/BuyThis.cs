@@ -1,5 +1,4 @@
 using IAP;
-using SimpleJSON;
 using System;
 using System.Collections.Generic;
 using System.Linq;

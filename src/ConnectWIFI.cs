@@ -4,7 +4,6 @@ using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using Web.UI;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 

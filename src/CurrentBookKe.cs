@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Stores;
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,4 +1,3 @@
-using QFramework;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Web.UI;
 
 [Serializable]
 public class BookData

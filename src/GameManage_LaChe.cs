@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using DG.Tweening.Core.Easing;
 using Sirenix.OdinInspector;
 using Sirenix.Utilities;
 using UnityEngine;

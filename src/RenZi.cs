@@ -4,7 +4,6 @@ using System.Resources;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
-using LitJson;
 using System.Linq;
 
 public class RenZi : MonoBehaviour
