@@ -155,7 +155,7 @@ public class CurrentBookKe : MonoBehaviour
             TanChuang2.SetActive(false);
             AndroidBuy.func_Buy(PayType.ali, (index_Tao + index_Ce).ToString(), nametao, price, () =>
             {//收到成功信号，去云平台验证
-                BuyThis.Instance.BuyFunc(ChineseAndPinyin.GetFirst(nametao) + "-" + nameI);
+                BuyThis.Instance.BuyFunc(ChineseAndPinyin.GetFirst(nametao).ToLower() + "-" + nameI);
                 Debug.Log("succeed");
             }, () =>
             {//收到失败信号，显示信息
@@ -171,7 +171,7 @@ public class CurrentBookKe : MonoBehaviour
             TanChuang2.SetActive(false);
             AndroidBuy.func_Buy(PayType.wx, (index_Tao + index_Ce).ToString(), nametao, price, () =>
             {//收到成功信号，去云平台验证
-                BuyThis.Instance.BuyFunc(ChineseAndPinyin.GetFirst(nametao) + "-" + nameI);
+                BuyThis.Instance.BuyFunc(ChineseAndPinyin.GetFirst(nametao).ToLower() + "-" + nameI);
                 Debug.Log("succeed");
             }, () =>
             {//收到失败信号，显示信息

@@ -245,7 +245,7 @@ namespace IAP
             if (iapIds.Contains(args.purchasedProduct.definition.id))
             {
                 Debug.Log("ProcessPurchase:PASS. Product: '" + args.purchasedProduct.definition.id + "'");
-                BuyThis.Instance.BuyFunc(args.purchasedProduct.definition.id);//支付成功后的
+                BuyThis.Instance.BuyFunc(string.Join("-", IAP.BookData.GetId(args.purchasedProduct.definition.id).Take(3).Where(e => e != "")));//支付成功后的
             }
             return PurchaseProcessingResult.Complete;
         }
