@@ -236,6 +236,11 @@ public class BookShow : SerializedMonoBehaviour
 
 
         }
+        else if (PlayerPrefs.GetString("成功登录") == "是")
+        {
+            //离线：读取本地书籍
+            GetLocationBookDataFunction(EncryptWithMD5(str));
+        }
         else
         {
             Alert.instance.Yes.onClick.RemoveAllListeners();
@@ -286,6 +291,7 @@ public class BookShow : SerializedMonoBehaviour
 
         if (null != this.bookData)
         {
+            IsPastDue();
             CreatBook();
 
         }

@@ -125,6 +125,13 @@ public class Login : MonoBehaviour
 
     void Start()
     {
+        //离线登录：上次登录成功且当前没有网络，直接进入主界面并开始计算离线时间
+        if (PlayerPrefs.GetString("成功登录") == "是" && Application.internetReachability == NetworkReachability.NotReachable)
+        {
+            UI_main.SetActive(true);
+            gameObject.SetActive(false);
+            Timer.Instance.StartCounting();
+        }
     }
 
     // Update is called once per frame

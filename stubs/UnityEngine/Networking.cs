@@ -196,12 +196,15 @@ namespace UnityEngine.Networking
             if (isDone) return;
             if (Application.NetworkOff && !responseDone) cancel.Cancel();
             if (contentLength >= 0 && downloadedBytes == 0 && chunks.Count > 0) downloadHandler?.Length(contentLength);
+            bool done = responseDone, got = false;
             while (chunks.TryDequeue(out var c))
             {
                 downloadedBytes += (ulong)c.n;
                 downloadHandler?.Receive(c.data, c.n);
+                got = true;
             }
-            if (!responseDone) return;
+            // As in the engine, the request is seen done on a frame after its last bytes arrived.
+            if (!done || got) return;
             error = failure;
             Finish();
             downloadHandler?.Complete();

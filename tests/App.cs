@@ -1,0 +1,74 @@
+// Test helpers: one server stand-in for the test run (reached through http_proxy, as the README's
+// start does), a fresh app start on the host's scenes, and the typed commands of the host.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+public static class App
+{
+    public static readonly string Temp = Directory.CreateTempSubdirectory("kids-app-").FullName;
+    public static string Persistent => Path.Combine(Temp, "app");
+    static Process server;
+
+    [ModuleInitializer]
+    internal static void Init()
+    {
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Persistent);
+        Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", "device-1");
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        string dll = AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("stubs", "Server", "bin")) + "Server.dll";
+        var psi = new ProcessStartInfo("dotnet", "\"" + dll + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
+        psi.Environment["SERVER_PORT"] = port.ToString();
+        psi.Environment["SERVER_DATA"] = Path.Combine(Temp, "server");
+        server = Process.Start(psi);
+        AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
+        Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
+        for (int i = 0; ; i++)
+        {
+            try { new TcpClient("127.0.0.1", port).Dispose(); break; }
+            catch (SocketException) when (i < 300) { System.Threading.Thread.Sleep(100); }
+        }
+        Scenes.Register();
+    }
+
+    /// <summary>Starts the app as on a fresh device (or, with keepData, as a restart).</summary>
+    public static void Start(bool keepData = false)
+    {
+        if (!keepData && Directory.Exists(Persistent)) Directory.Delete(Persistent, true);
+        PlayerPrefs.Reload();
+        Application.NetworkOff = false;
+        SceneManager.LoadScene("SampleScene");
+        Loop.Step();
+    }
+
+    public static GameObject Find(string path) => GameObject.Find(path) ?? throw new Exception("no active object at " + path);
+    /// <summary>The alert's message as shown, or null when the alert is closed.</summary>
+    public static string AlertText
+    {
+        get
+        {
+            var a = Alert.instance;
+            if (!a.AlertCanvas.enabled) return null;
+            return a.bg.activeSelf ? a.AlertText2.text : a.bg_C.activeSelf ? a.AlertText.text : a.AlertText_C2.text;
+        }
+    }
+
+    /// <summary>Runs one of the host's typed commands, then a frame.</summary>
+    public static void Do(string command)
+    {
+        Program.Run(command);
+        Loop.Step();
+    }
+    public static bool Until(Func<bool> condition, float seconds = 30) => Loop.RunUntil(condition, seconds);
+}
