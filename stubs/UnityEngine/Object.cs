@@ -291,7 +291,7 @@ namespace UnityEngine
 
         internal static void Call(Behaviour b, string name, object arg = null)
         {
-            var m = Find(b.GetType(), name, arg == null ? 0 : 1) ?? (arg != null ? null : null);
+            var m = Find(b.GetType(), name, arg == null ? 0 : 1);
             if (m == null && arg != null) m = Find(b.GetType(), name, 0);
             if (m == null) return;
             try
