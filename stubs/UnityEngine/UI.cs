@@ -288,7 +288,15 @@ namespace UnityEngine.UI
         public Vector2 normalizedPosition
         {
             get => m_Position;
-            set { if (m_Position == value) return; m_Position = value; onValueChanged.Invoke(value); }
+            set { if (m_Position == value) return; m_Position = value; Scroll(); onValueChanged.Invoke(value); }
+        }
+        // Moves the content as a drag does: across its width beyond the viewport's (horizontal only).
+        void Scroll()
+        {
+            if (content == null || !horizontal || !(content.parent is RectTransform view)) return;
+            float w = 0;
+            foreach (RectTransform c in content) if (c.gameObject.activeSelf) w += c.sizeDelta.x;
+            content.localPosition = new Vector3(-m_Position.x * Math.Max(0, w - view.sizeDelta.x), content.localPosition.y, 0);
         }
         public float horizontalNormalizedPosition { get => m_Position.x; set => normalizedPosition = new Vector2(value, m_Position.y); }
         public float verticalNormalizedPosition { get => m_Position.y; set => normalizedPosition = new Vector2(m_Position.x, value); }
@@ -297,7 +305,16 @@ namespace UnityEngine.UI
     public class LayoutGroup : Behaviour { }
     public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize, spacing; }
     public class VerticalLayoutGroup : LayoutGroup { }
-    public class HorizontalLayoutGroup : LayoutGroup { }
+    public class HorizontalLayoutGroup : LayoutGroup
+    {
+        // The layout pass: the active children side by side from x = 0, each as wide as its rect.
+        void LateUpdate()
+        {
+            float x = 0;
+            foreach (RectTransform c in transform)
+                if (c.gameObject.activeSelf) { c.localPosition = new Vector3(x, c.localPosition.y, 0); x += c.sizeDelta.x; }
+        }
+    }
     public class ContentSizeFitter : Behaviour { }
     public class Mask : Behaviour { }
 }
