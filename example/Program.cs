@@ -149,6 +149,8 @@ public static class Program
                 case Image i when i.fillAmount < 1: info += " [fill " + i.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]"; break;
                 case RawImage r when r.texture != null: info += " <texture " + r.texture.width + "x" + r.texture.height + ">"; break;
                 case Slider s: info += " [slider " + s.value.ToString("0.00", CultureInfo.InvariantCulture) + "]"; break;
+                case LayoutGroup _ when g.transform.localPosition != Vector3.zero: info += " [at " + g.transform.localPosition.x + "," + g.transform.localPosition.y + "]"; break;
+                case AudioSource a when a.isPlaying: info += " [playing]"; break;
             }
         if (top && !g.activeInHierarchy) info += " (inactive)";
         var lines = new List<string>();

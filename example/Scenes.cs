@@ -220,13 +220,16 @@ public static class Scenes
         login.UI_main = main;
         var bgm = Add<AudioSource>(main, "BGM");
         bgm.loop = true;
+        bgm.clip = AudioClip.Create("bgm", 44100 * 60, 2, 44100, false);
 
         var city = Ui(main, "Bookcity", typeof(Image), typeof(BookShow));
         var bookShow = city.GetComponent<BookShow>();
         login.UI_BookCity = city;
         bookShow.BGM = bgm;
         var shelf = Ui(city, "Shelf", typeof(ScrollRect), typeof(ScrollViewdData));
-        var shelfContent = Ui(Ui(shelf, "Viewport"), "Content", typeof(HorizontalLayoutGroup));
+        var shelfView = Ui(shelf, "Viewport");
+        ((RectTransform)shelfView.transform).sizeDelta = new Vector2(1920, 1080); // one book a screen
+        var shelfContent = Ui(shelfView, "Content", typeof(HorizontalLayoutGroup));
         shelf.GetComponent<ScrollRect>().content = (RectTransform)shelfContent.transform;
         var svd = shelf.GetComponent<ScrollViewdData>();
         svd.Content = bookShow.Content = shelfContent;
@@ -235,7 +238,7 @@ public static class Scenes
         var mute = muteBtn.GetComponent<Image>();
         mute.sprite = Resources.Load<Sprite>("sound2");
         On(muteBtn, bookShow, "ChangeMute", mute);
-        var menu = Ui(city, "Menu");
+        var menu = Ui(city, "Menu", typeof(VerticalLayoutGroup));
         Btn(city, "XiaLa", "更多").gameObject.AddComponent<XiaLa>().UI_XiaLa = menu;
 
         var loading = Ui(city, "Loading", typeof(Image), typeof(ShowGameObject));
@@ -258,6 +261,15 @@ public static class Scenes
         bookKe.fkk_UI = Off(Img(ke, "fkk_UI").gameObject);
         Txt(bookKe.fkk_UI, "Text", "正在使用移动网络下载");
         On(Btn(bookKe.fkk_UI, "Close", "知道了"), bookKe, "Back");
+        // The iOS build's App Store buttons: 快乐识字 第一册 (chapter 12 = the whole volume) and its lesson 1.
+        var store = Ui(ke, "AppStore");
+        foreach (var (n, ch) in new[] { ("第一册", 12u), ("口耳目", 1u) })
+        {
+            var pb = Btn(store, n, "App Store 购买快乐识字" + n).gameObject.AddComponent<PurchaseFuncBind>();
+            pb.BookName = "快乐识字";
+            pb.ChapterNo = ch;
+            pb.Type = ContentType.All;
+        }
 
         // 解锁课程弹框: child 1 the pay dialog, child 2 the confirm dialog (its button 2 confirms).
         var unlock = Ui(city, "解锁课程弹框");
