@@ -29,7 +29,7 @@ namespace Lannera.Script
                 {
                     zipFile.AlternateEncoding = Encoding.UTF8;
                     zipFile.AlternateEncodingUsage = Ionic.Zip.ZipOption.AsNecessary;
-                    zipFile.UpdateFile(targetFileName).Password = password;
+                    zipFile.UpdateFile(targetFileName).Password = password != "" ? password : null;
                     zipFile.Save();
                 }
             }
