@@ -200,7 +200,8 @@ namespace UnityEngine.Networking
             while (chunks.TryDequeue(out var c))
             {
                 downloadedBytes += (ulong)c.n;
-                downloadHandler?.Receive(c.data, c.n);
+                // A handler's exception is logged, as the engine does, and stops no other request.
+                try { downloadHandler?.Receive(c.data, c.n); } catch (Exception e) { Debug.LogException(e); }
                 got = true;
             }
             // As in the engine, the request is seen done on a frame after its last bytes arrived.
