@@ -1,5 +1,6 @@
 // Stand-in for the app's server: accounts, sessions, catalogue, purchases and downloads.
-// Settings: SERVER_PORT (default 8780), SERVER_DATA (default ./server-data).
+// Settings: SERVER_PORT (default 8780), SERVER_DATA (default ./server-data), SERVER_BUNDLE_RATE
+// (bytes a second for lesson archives, as on a slow network; unset: at once).
 using System.Globalization;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -190,7 +191,17 @@ app.MapFallback(async (HttpContext c) =>
     if (!Catalogue.Bundles.TryGetValue(f["Name"].ToString(), out var p)) return Results.NotFound();
     byte[] zip = File.ReadAllBytes(p);
     long.TryParse(f["StartPos"], out long start);
-    return Results.Bytes(zip[(int)Math.Clamp(start, 0, zip.Length)..], "application/octet-stream");
+    byte[] rest = zip[(int)Math.Clamp(start, 0, zip.Length)..];
+    int.TryParse(Environment.GetEnvironmentVariable("SERVER_BUNDLE_RATE"), out int rate);
+    if (rate <= 0) return Results.Bytes(rest, "application/octet-stream");
+    c.Response.ContentLength = rest.Length;
+    for (int i = 0, n = Math.Max(1, rate / 10); i < rest.Length; i += n)
+    {
+        await c.Response.Body.WriteAsync(rest.AsMemory(i, Math.Min(n, rest.Length - i)));
+        await c.Response.Body.FlushAsync();
+        await Task.Delay(100);
+    }
+    return Results.Empty;
 });
 
 Console.WriteLine($"Server stand-in on http://127.0.0.1:{port}, data in {data}");
