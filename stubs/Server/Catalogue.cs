@@ -57,7 +57,8 @@ public static class Catalogue
     }
 
     // Archive layout read by ThreadManager: 认字 and 阅读 hold Num/<n> entries, one per part, and
-    // parts RenZi<n>/ or YueDu<n>/ that unpack into RenZi/ or YueDu/; 游戏 holds YouXi/.
+    // parts RenZi<n>/ or YueDu<n>/ that unpack into RenZi/ or YueDu/; 游戏 holds YouXi/game.scene, the
+    // game bundle: the game manager's name, then the lesson's characters, one a line.
     static IEnumerable<(string, byte[])> Entries(Lesson l, int part)
     {
         var zi = l.Zi.Split('|');
@@ -75,7 +76,7 @@ public static class Catalogue
                 yield return ("RenZi3/" + v + "IconH.png", Png(new byte[] { 160, 160, 160 }));
             }
         }
-        else if (part == 1) yield return ("YouXi/game.scene", Utf(l.Game + "\n"));
+        else if (part == 1) yield return ("YouXi/game.scene", Utf(l.Game + "\n" + string.Concat(zi.Select(z => z[0] + "\n"))));
         else
         {
             for (int n = 1; n <= 2; n++) yield return ("Num/" + n, Utf("YueDu" + n));
