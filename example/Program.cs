@@ -147,7 +147,9 @@ public static class Program
                 case Button _: info += " [button]"; break;
                 case Image i when i.sprite != null: info += " <" + i.sprite.name + ">"; break;
                 case Image i when i.fillAmount < 1: info += " [fill " + i.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]"; break;
-                case RawImage r when r.texture != null: info += " <texture " + r.texture.width + "x" + r.texture.height + ">"; break;
+                case RawImage r when r.texture != null: info += " <texture " + (r.texture.name == "" ? "" : r.texture.name + " ") + r.texture.width + "x" + r.texture.height + ">"; break;
+                case AudioSource a when a.isPlaying: info += " [playing " + a.clip.name + "]"; break;
+                case Renderer _: info += " [model]"; break;
                 case Slider s: info += " [slider " + s.value.ToString("0.00", CultureInfo.InvariantCulture) + "]"; break;
             }
         if (top && !g.activeInHierarchy) info += " (inactive)";

@@ -16,16 +16,7 @@ public static class Scenes
     public static void Register()
     {
         SceneManager.Builders["SampleScene"] = BuildMain;
-        SceneManager.Builders["scene"] = BuildGame;
-    }
-
-    // The mini-game scene (loaded additively by YouXi): for now only a root object carrying the
-    // game manager named in the lesson's game bundle; the mini-games issue builds the rest.
-    static void BuildGame()
-    {
-        string name = Object.FindObjectOfType<YouXi>()?.ab?.GetAllAssetNames().FirstOrDefault();
-        Type t = name == null ? null : typeof(YouXi).Assembly.GetType(name);
-        if (t != null && typeof(MonoBehaviour).IsAssignableFrom(t)) new GameObject(name, t);
+        SceneManager.Builders["scene"] = GameScene.Build;
     }
 
     static GameObject Ui(GameObject parent, string name, params Type[] comps)
