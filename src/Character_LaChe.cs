@@ -74,7 +74,7 @@ public class Character_LaChe : SerializedMonoBehaviour, IPointerDownHandler
     {
         for (int i = 0; i < flag.Length; i++)
         {
-            flag[1].SetActive(false);
+            flag[i].SetActive(false);
         }
 
         gameObject.SetActive(false);
