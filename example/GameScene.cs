@@ -39,7 +39,7 @@ public static class GameScene
         ["GameManage_YueLiang"] = "pass=animStart .5,animEnd 1.5;wrong=animEnd 1;ToLook=ChangeYue .2,playMidAudioAndEnd .3",
         ["GameManage_Zhu"] = "pass=animStart .5;wrong=;ToLook=playMidAudio .5,MiddleEnd 2",
     };
-    // Scene objects shown from the start or hidden, and how many an array holds (else one).
+    // The manager's scene objects hidden at the start (the others show; a character's start hidden, but startEnd).
     static readonly string[] HiddenAtStart = { "End", "flag", "spray", "langan2", "langan3", "yueliang2" };
 
     public static void Build()
