@@ -161,7 +161,7 @@ public class BookCityTests
             Assert.Equal("已经购买过了", App.AlertText);
             App.Do("click Alert/bg/OK");
             Open("快乐识字", "第二册");
-            Assert.Equal("支付5元订阅快乐识字\n第二册小青蛙？", BuyLesson("小青蛙", "微信", "购买完成"));
+            Assert.Equal("支付3元订阅快乐识字\n第二册小青蛙？", BuyLesson("小青蛙", "微信", "购买完成"));
             Assert.Equal(new[] { "Suo", "Xia" }, new[] { "春夏秋冬", "小青蛙" }.Select(Row));
         }
         finally { Paid(false); }
