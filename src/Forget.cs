@@ -40,7 +40,7 @@ public class Forget : MonoBehaviour
     // Start is called before the first frame update
     private void Start()
     {
-        SMSManager.Instance.CommitVerificationCallBackFind += () =>
+        SMSManager.Instance.CommitVerificationCallBackFind = () =>
         {
             List<IMultipartFormSection> muti = new List<IMultipartFormSection>()
             {
