@@ -83,7 +83,7 @@ public class Register : MonoBehaviour
 
         //验证码成功后回传
         SMSManager sms_M = SMSManager.Instance;
-        sms_M.CommitVerificationCallBack += () =>
+        sms_M.CommitVerificationCallBack = () =>
         {
             print("验证码成功后的账号" + InputField_User.text + "省市区" + sheng + shi + qu + "经销商" + dis);
 
