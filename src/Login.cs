@@ -41,6 +41,7 @@ public class Login : MonoBehaviour
     // Use this for initialization
     private void Awake()
     {
+        IsSend = true; //上一场景的验证码倒计时已随场景销毁
         if (PlayerPrefs.GetString("UserName") != "")
         {
             InputUser.text = PlayerPrefs.GetString("UserName");
