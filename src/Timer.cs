@@ -45,7 +45,8 @@ public class Timer : MonoBehaviour
             }
             if (Application.internetReachability != NetworkReachability.NotReachable)
             {
-                break;
+                yield return null; //联网时暂停计时，断网后继续
+                continue;
             }
 
             yield return new WaitForSeconds(5);
