@@ -24,7 +24,7 @@ public class AccountTests
         "Province", "河北省", "City", "石家庄市", "County", "长安区");
     static bool CanLogIn(string phone, string pw) => Server("login", "PhoneNumber", phone, "PassWord", Md5(pw)).Contains("Gen");
 
-    static bool Covers => GameObject.Find("Canvas/Main/Bookcity/Shelf") is GameObject s && s.GetComponentsInChildren<RawImage>().Count(r => r.texture != null) == 4;
+    static bool Covers => GameObject.Find("Canvas/Main/Bookcity/Shelf") is GameObject s && s.GetComponentsInChildren<RawImage>().Count(r => r.texture != null) == 5; // every volume of the catalogue
     static bool MainOpen => GameObject.Find("Canvas/Main") != null;
     static bool LoginOpen => GameObject.Find(L + "Button_Login") != null;
     static string Text(string path) => App.Find(path).GetComponent<Text>()?.text ?? App.Find(path).GetComponent<InputField>().text;

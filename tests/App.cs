@@ -48,7 +48,7 @@ public static class App
         if (!keepData && Directory.Exists(Persistent)) Directory.Delete(Persistent, true);
         PlayerPrefs.Reload();
         Application.NetworkOff = false;
-        typeof(Loop).GetProperty("Quit").SetValue(null, false); // a previous test's app may have quit
+        Loop.Quit = false; // a previous test's app may have quit
         SceneManager.LoadScene("SampleScene");
         Loop.Step();
     }

@@ -24,7 +24,7 @@ namespace UnityEngine
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         internal static readonly List<(double at, Action act)> timers = new List<(double, Action)>();
         internal static int pendingIO;
-        public static bool Quit { get; internal set; }
+        public static bool Quit { get; set; }
 
         internal static void After(float seconds, Action act) => timers.Add((Time.timeAsDouble + seconds, act));
 
