@@ -227,7 +227,7 @@ public class RenZi : MonoBehaviour
         if (next_UI.GetComponent<Image>().sprite.name == "right")
         {
             index_Ye++;
-            if (index_Ye == count || c == 0)
+            if (index_Ye == count || (c == 0 && index_Ye == count - 1))
             {
                 next_UI.GetComponent<Image>().sprite = Resources.Load<Sprite>("left");
                 CreateZiButton(index_Ye * 9, ziS.Length);
