@@ -1,7 +1,7 @@
 // Runs the app: loads the main scene, runs the engine's frame loop in real time and takes typed
 // commands from standard input, one a line, one per frame:
 //   type <path> <text> | click <path> | press <path> | call <path> <Component> <Method> [arg]
-//   net off|on | wait <seconds> | dump [path] | quit
+//   drag <path> <dx> <dy> | slide <path> <value> | net off|on | wait <seconds> | dump [path] | quit
 // Objects are named by their hierarchy path, e.g. Canvas/Login/Bg/InputUser.
 using System;
 using System.Collections.Concurrent;
@@ -14,6 +14,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityEngine.Video;
 
 public static class Program
 {
@@ -58,6 +59,19 @@ public static class Program
             case "click": Send(rest, ExecuteEvents.pointerClickHandler); break;
             case "press": Send(rest, ExecuteEvents.pointerDownHandler); break;
             case "call": Call(rest.Split(' ', 4)); break;
+            case "drag":
+            case "slide":
+                // A swipe over the object by (dx, dy), or a slider's handle moved to the value.
+                var q = rest.Split(' ');
+                var target = Active(q[0]);
+                if (target == null) return;
+                var e = new PointerEventData(EventSystem.current);
+                if (a[0] == "drag") e.delta = new Vector2(float.Parse(q[1], CultureInfo.InvariantCulture), float.Parse(q[2], CultureInfo.InvariantCulture));
+                ExecuteEvents.Execute(target, e, ExecuteEvents.beginDragHandler);
+                if (a[0] == "slide") target.GetComponent<Slider>().value = float.Parse(q[1], CultureInfo.InvariantCulture);
+                ExecuteEvents.Execute(target, e, ExecuteEvents.dragHandler);
+                ExecuteEvents.Execute(target, e, ExecuteEvents.endDragHandler);
+                break;
             case "net": Application.NetworkOff = rest == "off"; break;
             case "wait":
                 Loop.RealTime = false;
@@ -149,6 +163,10 @@ public static class Program
                 case Image i when i.fillAmount < 1: info += " [fill " + i.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]"; break;
                 case RawImage r when r.texture != null: info += " <texture " + r.texture.width + "x" + r.texture.height + ">"; break;
                 case Slider s: info += " [slider " + s.value.ToString("0.00", CultureInfo.InvariantCulture) + "]"; break;
+                case AudioSource au when au.isPlaying: info += " [playing " + au.clip.name + "]"; break;
+                case VideoPlayer v when v.url != null: info += " [video " + System.IO.Path.GetFileName(v.url) + " " + v.frame + "/" + v.frameCount + (v.isPlaying ? " playing]" : "]"); break;
+                case Camera cam: info += " [camera at " + g.transform.position + " size " + cam.orthographicSize.ToString("0.00", CultureInfo.InvariantCulture) + "]"; break;
+                case LeftRight _: case UpDown _: info += " [at " + g.transform.position + "]"; break;
             }
         if (top && !g.activeInHierarchy) info += " (inactive)";
         var lines = new List<string>();

@@ -98,7 +98,24 @@ public static class Scenes
         m.LightnessSlider = S("LightnessSlider");
         m.VolumeSlider = S("VolumeSlider");
         m.PlaySlider = S("PlaySlider");
+        // The screen's event triggers: a tap plays or pauses, a swipe on the left half sets the
+        // brightness, on the right half the volume; the progress bar seeks while dragged.
+        Trigger(m.MovieScreen.gameObject, m, (EventTriggerType.PointerClick, "PlayOrStop"));
+        Trigger(Ui(m.MovieScreen.gameObject, "Left"), m, (EventTriggerType.Drag, "ChangeLight"));
+        Trigger(Ui(m.MovieScreen.gameObject, "Right"), m, (EventTriggerType.Drag, "ChangeVolume"));
+        Trigger(m.PlaySlider.gameObject, m, (EventTriggerType.BeginDrag, "PlaySliderBegainDrag"),
+            (EventTriggerType.Drag, "PlaySliderDragging"), (EventTriggerType.EndDrag, "PlaySliderEndDragging"));
         return m;
+    }
+    static void Trigger(GameObject g, Object target, params (EventTriggerType type, string method)[] entries)
+    {
+        var t = g.AddComponent<EventTrigger>();
+        foreach (var (type, method) in entries)
+        {
+            var e = new EventTrigger.Entry { eventID = type };
+            e.callback.AddPersistentListener(target, method);
+            t.triggers.Add(e);
+        }
     }
     // A lesson part's icon states, as CurrentBookNei indexes them: locked, to download, downloaded.
     static GameObject[] States(GameObject prefabs, string part)
@@ -220,6 +237,7 @@ public static class Scenes
         login.UI_main = main;
         var bgm = Add<AudioSource>(main, "BGM");
         bgm.loop = true;
+        bgm.clip = AudioClip.Create("bgm", 44100 * 60, 2, 44100, false);
 
         var city = Ui(main, "Bookcity", typeof(Image), typeof(BookShow));
         var bookShow = city.GetComponent<BookShow>();
@@ -305,6 +323,7 @@ public static class Scenes
         var rzGo = Off(Ui(study, "认字", typeof(Image), typeof(RenZi)));
         var rz = rzGo.GetComponent<RenZi>();
         rz.mpm = Player(rzGo);
+        On(Btn(rz.mpm.gameObject, "Close", "关闭"), rz.mpm, "ClosePlayer");
         var listP = Ui(rzGo, "List_P");
         rz.List_P = listP.transform;
         rz.list_UI = Ui(listP, "list_UI", typeof(GridLayoutGroup)).transform;

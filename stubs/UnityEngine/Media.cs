@@ -237,6 +237,7 @@ namespace UnityEngine
         public float volume = 1, pitch = 1;
         public bool loop, mute, playOnAwake = true;
         double endsAt, pausedLeft = -1;
+        void OnEnable() { if (playOnAwake) Play(); }
         public bool isPlaying => clip != null && pausedLeft < 0 && (loop ? endsAt > 0 : Time.timeAsDouble < endsAt);
         public float time
         {
