@@ -345,6 +345,7 @@ public static class Scenes
         yx.bgm = bgm;
         yx.mute_UI = mute;
         Hide(Btn(yxGo, "Back", "返回"), yxGo);
+        GamePanel.Build(yxGo);
 
         var ydGo = Off(Ui(study, "阅读", typeof(Image), typeof(YueDu)));
         var yd = ydGo.GetComponent<YueDu>();
