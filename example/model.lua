@@ -3,7 +3,8 @@
 local done = {}
 local function say(s)
   table.insert(done, s)
-  Label:GetComponent("Text").text = table.concat(done, " ")
+  local text = Label:GetComponent("Text") -- nil once the model is being removed
+  if text then text.text = table.concat(done, " ") end
 end
 function awake() say("awake") end
 function onenable() say("onenable") end
