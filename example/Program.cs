@@ -161,9 +161,11 @@ public static class Program
                 case Button _: info += " [button]"; break;
                 case Image i when i.sprite != null: info += " <" + i.sprite.name + ">"; break;
                 case Image i when i.fillAmount < 1: info += " [fill " + i.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]"; break;
-                case RawImage r when r.texture != null: info += " <texture " + r.texture.width + "x" + r.texture.height + ">"; break;
+                case RawImage r when r.texture != null: info += " <texture " + (r.texture.name == "" ? "" : r.texture.name + " ") + r.texture.width + "x" + r.texture.height + ">"; break;
+                case AudioSource a when a.isPlaying: info += " [playing " + a.clip.name + "]"; break;
+                case Renderer _: info += " [model]"; break;
                 case Slider s: info += " [slider " + s.value.ToString("0.00", CultureInfo.InvariantCulture) + "]"; break;
-                case AudioSource au when au.isPlaying: info += " [playing " + au.clip.name + "]"; break;
+                case LayoutGroup _ when g.transform.localPosition != Vector3.zero: info += " [at " + g.transform.localPosition.x + "," + g.transform.localPosition.y + "]"; break;
                 case VideoPlayer v when v.url != null: info += " [video " + System.IO.Path.GetFileName(v.url) + " " + v.frame + "/" + v.frameCount + (v.isPlaying ? " playing]" : "]"); break;
                 case Camera cam: info += " [camera at " + g.transform.position + " size " + cam.orthographicSize.ToString("0.00", CultureInfo.InvariantCulture) + "]"; break;
                 case LeftRight _: case UpDown _: info += " [at " + g.transform.position + "]"; break;
