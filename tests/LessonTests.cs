@@ -16,14 +16,14 @@ public class LessonTests
     const string Phone = "13900000008", Main = "Canvas/Main/", City = Main + "Bookcity/", RZ = Main + "StudyContent/认字/", YD = Main + "StudyContent/阅读/", YX = Main + "StudyContent/游戏/";
     static readonly string Jie = App.Persistent + "/BookResourceJie/", Rysh = Jie + "快乐识字/第一册/日月水火/";
 
-    // A user who bought 趣味阅读 第一册 一二三 (the server's record, as a paid purchase leaves it).
+    // A user who bought 趣味阅读 第二册 一二三 (the server's record, as a paid purchase leaves it).
     static LessonTests()
     {
         var http = new HttpClient(new HttpClientHandler { Proxy = new WebProxy(Environment.GetEnvironmentVariable("http_proxy")) });
         void Post(string path, params string[] kv) => http.PostAsync("http://kids-school.example/" + path,
             new FormUrlEncodedContent(kv.Chunk(2).Select(p => KeyValuePair.Create(p[0], p[1])))).Result.EnsureSuccessStatusCode();
         Post("register", "PhoneNumber", Phone, "PassWord", "e99a18c428cb38d5f260853678922e03");
-        Post("buy", "PhoneNumber", Phone, "Name", "趣味阅读|第一册|一二三", "Price", "2");
+        Post("buy", "PhoneNumber", Phone, "Name", "趣味阅读|第二册|一二三", "Price", "2");
     }
 
     static void Click(string path) => App.Do("click " + path);
@@ -36,12 +36,12 @@ public class LessonTests
         Click("Canvas/Login/Bg/Button_Login");
     }
 
-    /// <summary>Logs in, downloads a lesson part of 第一册 by its icon, opens it and returns its panel.</summary>
-    static GameObject Open(int part, string book = "快乐识字", string lesson = "日月水火")
+    /// <summary>Logs in, downloads a lesson part by its icon, opens it and returns its panel.</summary>
+    static GameObject Open(int part, string book = "快乐识字", string lesson = "日月水火", string volume = "第一册")
     {
         App.Start();
         Login();
-        string ce = City + "Shelf/Viewport/Content/" + book + "/Scroll/Viewport/Content/第一册";
+        string ce = City + "Shelf/Viewport/Content/" + book + "/Scroll/Viewport/Content/" + volume;
         Assert.True(App.Until(() => GameObject.Find(ce) != null));
         Click(ce);
         string icon = City + "课/Content/" + lesson + "/Icon" + (part + 1);
@@ -106,7 +106,7 @@ public class LessonTests
     [Fact]
     public void CharacterPagesHoldNineAndAMissingVideoIsReported()
     {
-        Open(0, "趣味阅读", "一二三");
+        Open(0, "趣味阅读", "一二三", "第二册");
         string next = "click " + RZ + "List_P/list_UI/next_UI";
         Assert.Equal("一二三四五六七八九", Page());
         foreach (var page in new[] { "十百千万上下左右大", "小多少中开关出入来", "十百千万上下左右大", "一二三四五六七八九" })
@@ -114,7 +114,7 @@ public class LessonTests
             App.Do(next);
             Assert.Equal(page, Page());
         }
-        File.Delete(Jie + "趣味阅读/第一册/一二三/RenZi/Er.mp4");
+        File.Delete(Jie + "趣味阅读/第二册/一二三/RenZi/Er.mp4");
         Click(RZ + "List_P/list_UI/二");
         Assert.Equal("文件丢失，请重新进入", App.AlertText);
     }
