@@ -89,7 +89,24 @@ public static class Scenes
         m.LightnessSlider = S("LightnessSlider");
         m.VolumeSlider = S("VolumeSlider");
         m.PlaySlider = S("PlaySlider");
+        // The screen's event triggers: a tap plays or pauses, a swipe on the left half sets the
+        // brightness, on the right half the volume; the progress bar seeks while dragged.
+        Trigger(m.MovieScreen.gameObject, m, (EventTriggerType.PointerClick, "PlayOrStop"));
+        Trigger(Ui(m.MovieScreen.gameObject, "Left"), m, (EventTriggerType.Drag, "ChangeLight"));
+        Trigger(Ui(m.MovieScreen.gameObject, "Right"), m, (EventTriggerType.Drag, "ChangeVolume"));
+        Trigger(m.PlaySlider.gameObject, m, (EventTriggerType.BeginDrag, "PlaySliderBegainDrag"),
+            (EventTriggerType.Drag, "PlaySliderDragging"), (EventTriggerType.EndDrag, "PlaySliderEndDragging"));
         return m;
+    }
+    static void Trigger(GameObject g, Object target, params (EventTriggerType type, string method)[] entries)
+    {
+        var t = g.AddComponent<EventTrigger>();
+        foreach (var (type, method) in entries)
+        {
+            var e = new EventTrigger.Entry { eventID = type };
+            e.callback.AddPersistentListener(target, method);
+            t.triggers.Add(e);
+        }
     }
     // A lesson part's icon states, as CurrentBookNei indexes them: locked, to download, downloaded.
     static GameObject[] States(GameObject prefabs, string part)
@@ -308,6 +325,7 @@ public static class Scenes
         var rzGo = Off(Ui(study, "认字", typeof(Image), typeof(RenZi)));
         var rz = rzGo.GetComponent<RenZi>();
         rz.mpm = Player(rzGo);
+        On(Btn(rz.mpm.gameObject, "Close", "关闭"), rz.mpm, "ClosePlayer");
         var listP = Ui(rzGo, "List_P");
         rz.List_P = listP.transform;
         rz.list_UI = Ui(listP, "list_UI", typeof(GridLayoutGroup)).transform;
@@ -329,6 +347,7 @@ public static class Scenes
         yx.bgm = bgm;
         yx.mute_UI = mute;
         Hide(Btn(yxGo, "Back", "返回"), yxGo);
+        GamePanel.Build(yxGo);
 
         var ydGo = Off(Ui(study, "阅读", typeof(Image), typeof(YueDu)));
         var yd = ydGo.GetComponent<YueDu>();
