@@ -3,10 +3,12 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -45,6 +47,7 @@ public static class App
     /// <summary>Starts the app as on a fresh device (or, with keepData, as a restart).</summary>
     public static void Start(bool keepData = false)
     {
+        Loop.RunUntil(() => !Loop.Busy); // the last app's requests end with it, not in the new one
         if (!keepData && Directory.Exists(Persistent)) Directory.Delete(Persistent, true);
         PlayerPrefs.Reload();
         Application.NetworkOff = false;

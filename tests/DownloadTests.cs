@@ -53,7 +53,7 @@ public class DownloadTests
     [Fact]
     public void ADownloadShowsItsProgressThenTheCheckedArchiveAsDownloaded()
     {
-        Open("13900000001");
+        Open("13700000001");
         App.Do("click " + Rz);
         Assert.Equal((0.1f, true), (Fill(Rz), Downloading(Rz)));
         Assert.True(App.Until(() => State(Rz) == "111full"));
@@ -68,7 +68,7 @@ public class DownloadTests
     [Fact]
     public void ASecondClickPausesAndAThirdResumesFromTheBytesAlreadyThere()
     {
-        Open("13900000002");
+        Open("13700000002");
         App.Do("click " + Rz);
         Assert.True(App.Until(FlagUp));
         App.Do("click " + Rz);
@@ -87,7 +87,7 @@ public class DownloadTests
     [Fact]
     public void AtMostThreeDownloadAtOnceAndTheOthersWaitTheirTurn()
     {
-        Open("13900000003", false, "口耳目");
+        Open("13700000003", false, "口耳目");
         string fourth = Ke + "口耳目/Icon1";
         foreach (var i in new[] { Rz, Yx, Yd, fourth }) Program.Run("click " + i);
         Loop.Step();
@@ -104,7 +104,7 @@ public class DownloadTests
     [Fact]
     public void ACorruptOrShortFileIsDownloadedAgain()
     {
-        Open("13900000004");
+        Open("13700000004");
         App.Do("click " + Rz);
         Assert.True(App.Until(FlagUp));
         App.Do("click " + Rz);
@@ -115,7 +115,7 @@ public class DownloadTests
         Assert.Equal(zip, File.ReadAllBytes(Local("认字")));
 
         File.WriteAllBytes(Local("认字"), zip[..1000]); // cut short: after a restart it shows as paused
-        Open("13900000004", keepData: true);
+        Open("13700000004", keepData: true);
         Assert.Equal((0.24f, true), (Fill(Rz), Paused(Rz)));
         App.Do("click " + Rz);
         Assert.True(App.Until(() => State(Rz) == "111full"));
@@ -125,7 +125,7 @@ public class DownloadTests
     [Fact]
     public void TheDownloadCentreListsSortedPerVolumeAndDeletesAfterAsking()
     {
-        Open("13900000005");
+        Open("13700000005");
         App.Do("click " + Yd);
         Assert.True(App.Until(() => Done(Yd)));
         App.Do("click " + Rz);
@@ -156,7 +156,7 @@ public class DownloadTests
     [Fact]
     public void DownloadedLessonsUnpackAndOpenAndAMissingArchiveIsOfferedAgain()
     {
-        Open("13900000006");
+        Open("13700000006");
         foreach (var i in new[] { Rz, Yx, Yd }) App.Do("click " + i);
         Assert.True(App.Until(() => Done(Rz, Yx, Yd)));
         App.Do("click " + Rz);
@@ -182,17 +182,17 @@ public class DownloadTests
     [Fact]
     public void DownloadRecordsSurviveARestartButNotTheirLostFilesNorForAnotherAccount()
     {
-        Open("13900000007", false, "口耳目");
+        Open("13700000007", false, "口耳目");
         string other = Ke + "口耳目/Icon1";
         foreach (var i in new[] { Rz, Yx, other }) App.Do("click " + i);
         Assert.True(App.Until(() => Done(Rz, Yx, other)));
         File.Delete(Local("游戏"));
-        Open("13900000007", keepData: true);
+        Open("13700000007", keepData: true);
         Assert.Equal(("111full", "111full"), (State(Rz), State(other)));
         Assert.StartsWith("YxXia", State(Yx));
         Assert.Equal(2, BookShow.Instance.ldm.ldm.Count);
 
-        Open("13900000008", keepData: true); // another account on this device: 口耳目 is not bought
+        Open("13700000008", keepData: true); // another account on this device: 口耳目 is not bought
         Assert.StartsWith("RzSuo", State(other));
         App.Do("click Canvas/Main/Bookcity/Menu/Download");
         Assert.Equal(new[] { "日月水火(认字)" }, Titles());

@@ -234,10 +234,10 @@ public class GameTests
     {
         using (var http = new HttpClient(new HttpClientHandler { Proxy = new WebProxy(Environment.GetEnvironmentVariable("http_proxy")) }))
             (await http.PostAsync("http://kids-school.example/register", new FormUrlEncodedContent(new Dictionary<string, string>
-            { ["PhoneNumber"] = "13900000001", ["PassWord"] = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("abc123"))) }))).EnsureSuccessStatusCode();
+            { ["PhoneNumber"] = "13600000001", ["PassWord"] = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("abc123"))) }))).EnsureSuccessStatusCode();
         App.Start();
         Assert.True(App.Until(() => GameObject.Find("Canvas/Login/Bg/Button_Login") != null));
-        App.Do("type Canvas/Login/Bg/InputUser 13900000001");
+        App.Do("type Canvas/Login/Bg/InputUser 13600000001");
         App.Do("type Canvas/Login/Bg/InputPasswd abc123");
         App.Do("click Canvas/Login/Bg/Button_Login");
         const string City = "Canvas/Main/Bookcity/", Icon = City + "课/Content/日月水火/Icon2";

@@ -13,7 +13,7 @@ using Xunit;
 
 public class LessonTests
 {
-    const string Phone = "13900000008", Main = "Canvas/Main/", City = Main + "Bookcity/", RZ = Main + "StudyContent/认字/", YD = Main + "StudyContent/阅读/", YX = Main + "StudyContent/游戏/";
+    const string Phone = "13500000008", Main = "Canvas/Main/", City = Main + "Bookcity/", RZ = Main + "StudyContent/认字/", YD = Main + "StudyContent/阅读/", YX = Main + "StudyContent/游戏/";
     static readonly string Jie = App.Persistent + "/BookResourceJie/", Rysh = Jie + "快乐识字/第一册/日月水火/";
 
     // A user who bought 趣味阅读 第二册 一二三 (the server's record, as a paid purchase leaves it).

@@ -15,7 +15,7 @@ namespace UnityEngine
     {
         /// <summary>Game seconds of one frame.</summary>
         public static float FrameTime = 1f / 30;
-        /// <summary>When set, each frame waits for real time to pass, as on a device.</summary>
+        /// <summary>When set, each frame waits for real time to pass, as on a device (always while a request is under way).</summary>
         public static bool RealTime;
         /// <summary>Work that other threads (HTTP, the host's input) hand to the frame loop.</summary>
         public static readonly ConcurrentQueue<Action> MainThread = new ConcurrentQueue<Action>();
@@ -25,6 +25,8 @@ namespace UnityEngine
         internal static readonly List<(double at, Action act)> timers = new List<(double, Action)>();
         internal static int pendingIO;
         public static bool Quit { get; set; }
+        /// <summary>True while a web request is under way.</summary>
+        public static bool Busy => pendingIO > 0;
 
         internal static void After(float seconds, Action act) => timers.Add((Time.timeAsDouble + seconds, act));
 
@@ -59,8 +61,9 @@ namespace UnityEngine
             foreach (var o in pendingDestroy.ToArray()) Object.DestroyImmediate(o);
             pendingDestroy.Clear();
             var wait = TimeSpan.FromSeconds(FrameTime) - (DateTime.UtcNow - started);
-            if (RealTime && wait > TimeSpan.Zero) Thread.Sleep(wait);
-            else if (pendingIO > 0) Thread.Sleep(1);
+            // While a request is under way game time keeps to real time, so the network is no faster
+            // than on a device.
+            if ((RealTime || pendingIO > 0) && wait > TimeSpan.Zero) Thread.Sleep(wait);
         }
 
         /// <summary>Runs frames until the condition holds; false when maxSeconds of game time pass first.</summary>

@@ -77,7 +77,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfFlag = true;
-        internal Scene scene;
+        public Scene scene { get; internal set; }
         public string tag = "Untagged";
         public int layer;
 
@@ -97,7 +97,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => !destroyed && activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public Scene sceneOf => scene;
         public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
