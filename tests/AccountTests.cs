@@ -1,10 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Security.Cryptography;
-using System.Text;
 using cn.SMSSDK.Unity;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,11 +11,8 @@ public class AccountTests
     const string L = "Canvas/Login/Bg/", R = "Canvas/Register/Bg/", F = "Canvas/Forget/Bg/", P = "Canvas/Address/Picker/",
         U = "Canvas/Main/UserCenter/", X = U + "xiugai_UI/";
 
-    // Another client of the server stand-in (as the README's curl), through the same proxy.
-    static string Server(string path, params string[] kv) => new HttpClient().PostAsync("http://kids-school.example/" + path,
-        new FormUrlEncodedContent(kv.Where((_, i) => i % 2 == 0).Select((k, i) => new KeyValuePair<string, string>(k, kv[2 * i + 1]))))
-        .Result.Content.ReadAsStringAsync().Result;
-    static string Md5(string s) => Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(s)));
+    static string Server(string path, params string[] kv) => App.Server(path, kv);
+    static string Md5(string s) => App.Md5(s);
     static void Account(string phone) => Server("register", "PhoneNumber", phone, "PassWord", Md5("abc123"),
         "Province", "河北省", "City", "石家庄市", "County", "长安区");
     static bool CanLogIn(string phone, string pw) => Server("login", "PhoneNumber", phone, "PassWord", Md5(pw)).Contains("Gen");

@@ -1,14 +1,17 @@
 // Test helpers: one server stand-in for the test run (reached through http_proxy, as the README's
 // start does), a fresh app start on the host's scenes, and the typed commands of the host.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
+using System.Text;
 using UnityEngine;
-using Object = UnityEngine.Object;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -54,6 +57,20 @@ public static class App
         Loop.Quit = false; // a previous test's app may have quit
         SceneManager.LoadScene("SampleScene");
         Loop.Step();
+    }
+
+    /// <summary>Posts a form to the server stand-in through the proxy, as the README's curl does.</summary>
+    public static string Server(string path, params string[] kv) => new HttpClient().PostAsync("http://kids-school.example/" + path,
+        new FormUrlEncodedContent(kv.Chunk(2).Select(p => KeyValuePair.Create(p[0], p[1])))).Result.Content.ReadAsStringAsync().Result;
+    public static string Md5(string s) => Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(s)));
+
+    /// <summary>Types the phone and password on the login screen and clicks 登录.</summary>
+    public static void LogIn(string phone, string password = "abc123")
+    {
+        Xunit.Assert.True(Until(() => GameObject.Find("Canvas/Login/Bg/Button_Login") != null));
+        Do("type Canvas/Login/Bg/InputUser " + phone);
+        Do("type Canvas/Login/Bg/InputPasswd " + password);
+        Do("click Canvas/Login/Bg/Button_Login");
     }
 
     public static GameObject Find(string path) => GameObject.Find(path) ?? throw new Exception("no active object at " + path);

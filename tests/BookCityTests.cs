@@ -2,8 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -20,10 +18,7 @@ public class BookCityTests
     /// <summary>Registers the phone with the server, with purchases made on the given days.</summary>
     static void Register(string phone, params (string name, DateTime day)[] buys)
     {
-        using var http = new HttpClient();
-        string pw = Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes("abc123")));
-        http.PostAsync("http://kids-school.example/register", new MultipartFormDataContent
-            { { new StringContent(phone), "PhoneNumber" }, { new StringContent(pw), "PassWord" } }).Result.EnsureSuccessStatusCode();
+        App.Server("register", "PhoneNumber", phone, "PassWord", App.Md5("abc123"));
         var u = JsonNode.Parse(File.ReadAllText(UserFile(phone)));
         foreach (var b in buys) u["Buys"].AsArray().Add(new JsonObject { ["Name"] = b.name, ["Price"] = "0", ["Date"] = Day(b.day), ["DeviceID"] = "device-1" });
         File.WriteAllText(UserFile(phone), u.ToJsonString());
@@ -35,10 +30,7 @@ public class BookCityTests
     static void LogIn(string phone, bool keepData = false)
     {
         App.Start(keepData);
-        Assert.True(App.Until(() => GameObject.Find("Canvas/Login/Bg/Button_Login") != null));
-        App.Do("type Canvas/Login/Bg/InputUser " + phone);
-        App.Do("type Canvas/Login/Bg/InputPasswd abc123");
-        App.Do("click Canvas/Login/Bg/Button_Login");
+        App.LogIn(phone);
         Assert.True(App.Until(() => GameObject.Find(Shelf + "快乐识字") != null && GameObject.Find(City + "Loading") == null, 300));
     }
 

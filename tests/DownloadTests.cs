@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -12,7 +11,6 @@ public class DownloadTests
 {
     const string Ke = "Canvas/Main/Bookcity/课/Content/", Rz = Ke + "日月水火/Icon1", Yx = Ke + "日月水火/Icon2", Yd = Ke + "日月水火/Icon3";
     const string Dc = "Canvas/Main/下载中心UI/", Item = Dc + "List/Content/ResourceMessage(Clone)/", Key = "快乐识字|第一册|日月水火|认字.zip";
-    static readonly HttpClient Http = new HttpClient();
 
     static string Local(string part) => Path.Combine(App.Persistent, "BookResource/快乐识字/第一册/日月水火", part + ".zip");
     static byte[] Served(string part) => File.ReadAllBytes(Path.Combine(App.Temp, "server/bundles/快乐识字/第一册/日月水火", part + ".zip"));
@@ -27,23 +25,13 @@ public class DownloadTests
     static string[] Titles() => App.Find(Dc + "List/Content").transform.Cast<Transform>().Select(t => t.GetChild(0).GetComponent<Text>().text).ToArray();
     static bool FlagUp() => Download.DownloadProcessFlag.GetValueOrDefault(Key);
 
-    static void Post(string path, params string[] kv)
-    {
-        var form = new MultipartFormDataContent();
-        for (int i = 0; i < kv.Length; i += 2) form.Add(new StringContent(kv[i + 1]), kv[i]);
-        Http.PostAsync("http://kids-school.example/" + path, form).Result.EnsureSuccessStatusCode();
-    }
-
     // Registers (and buys lessons) at the server, starts the app, logs in, opens 快乐识字 第一册.
     static void Open(string phone, bool keepData = false, params string[] lessons)
     {
-        Post("register", "PhoneNumber", phone, "PassWord", "e99a18c428cb38d5f260853678922e03");
-        foreach (var l in lessons) Post("buy", "PhoneNumber", phone, "Name", "快乐识字|第一册|" + l, "Price", "4", "DeviceID", "device-1");
+        App.Server("register", "PhoneNumber", phone, "PassWord", App.Md5("abc123"));
+        foreach (var l in lessons) App.Server("buy", "PhoneNumber", phone, "Name", "快乐识字|第一册|" + l, "Price", "4", "DeviceID", "device-1");
         App.Start(keepData);
-        Assert.True(App.Until(() => GameObject.Find("Canvas/Login/Bg/Button_Login") != null));
-        App.Do("type Canvas/Login/Bg/InputUser " + phone);
-        App.Do("type Canvas/Login/Bg/InputPasswd abc123");
-        App.Do("click Canvas/Login/Bg/Button_Login");
+        App.LogIn(phone);
         string vol = "Canvas/Main/Bookcity/Shelf/Viewport/Content/快乐识字/Scroll/Viewport/Content/第一册";
         Assert.True(App.Until(() => GameObject.Find(vol) != null));
         App.Do("click " + vol);

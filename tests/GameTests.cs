@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Security.Cryptography;
-using System.Text;
-using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -230,16 +225,11 @@ public class GameTests
     }
 
     [Fact]
-    public async Task ADownloadedLessonsGameOpensInYouXiAndBackUnloadsIt()
+    public void ADownloadedLessonsGameOpensInYouXiAndBackUnloadsIt()
     {
-        using (var http = new HttpClient(new HttpClientHandler { Proxy = new WebProxy(Environment.GetEnvironmentVariable("http_proxy")) }))
-            (await http.PostAsync("http://kids-school.example/register", new FormUrlEncodedContent(new Dictionary<string, string>
-            { ["PhoneNumber"] = "13600000001", ["PassWord"] = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("abc123"))) }))).EnsureSuccessStatusCode();
+        App.Server("register", "PhoneNumber", "13600000001", "PassWord", App.Md5("abc123"));
         App.Start();
-        Assert.True(App.Until(() => GameObject.Find("Canvas/Login/Bg/Button_Login") != null));
-        App.Do("type Canvas/Login/Bg/InputUser 13600000001");
-        App.Do("type Canvas/Login/Bg/InputPasswd abc123");
-        App.Do("click Canvas/Login/Bg/Button_Login");
+        App.LogIn("13600000001");
         const string City = "Canvas/Main/Bookcity/", Icon = City + "课/Content/日月水火/Icon2";
         Assert.True(App.Until(() => GameObject.Find(City + "Shelf/Viewport/Content/快乐识字/Button_free") != null));
         App.Do("click " + City + "Shelf/Viewport/Content/快乐识字/Button_free");

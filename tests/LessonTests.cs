@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
 using LuaTest;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -19,22 +17,13 @@ public class LessonTests
     // A user who bought 趣味阅读 第二册 一二三 (the server's record, as a paid purchase leaves it).
     static LessonTests()
     {
-        var http = new HttpClient(new HttpClientHandler { Proxy = new WebProxy(Environment.GetEnvironmentVariable("http_proxy")) });
-        void Post(string path, params string[] kv) => http.PostAsync("http://kids-school.example/" + path,
-            new FormUrlEncodedContent(kv.Chunk(2).Select(p => KeyValuePair.Create(p[0], p[1])))).Result.EnsureSuccessStatusCode();
-        Post("register", "PhoneNumber", Phone, "PassWord", "e99a18c428cb38d5f260853678922e03");
-        Post("buy", "PhoneNumber", Phone, "Name", "趣味阅读|第二册|一二三", "Price", "2");
+        App.Server("register", "PhoneNumber", Phone, "PassWord", App.Md5("abc123"));
+        App.Server("buy", "PhoneNumber", Phone, "Name", "趣味阅读|第二册|一二三", "Price", "2");
     }
 
     static void Click(string path) => App.Do("click " + path);
 
-    static void Login()
-    {
-        Assert.True(App.Until(() => GameObject.Find("Canvas/Login/Bg") != null));
-        App.Do("type Canvas/Login/Bg/InputUser " + Phone);
-        App.Do("type Canvas/Login/Bg/InputPasswd abc123");
-        Click("Canvas/Login/Bg/Button_Login");
-    }
+    static void Login() => App.LogIn(Phone);
 
     /// <summary>Logs in, downloads a lesson part by its icon, opens it and returns its panel.</summary>
     static GameObject Open(int part, string book = "快乐识字", string lesson = "日月水火", string volume = "第一册")
