@@ -207,11 +207,9 @@ namespace UnityEngine
 
     public static class Random
     {
-        /// <summary>The stand-in's generator; a test may seed it.</summary>
-        public static System.Random Generator = new System.Random();
+        static readonly System.Random Generator = new System.Random();
         public static int Range(int min, int max) => max <= min ? min : Generator.Next(min, max);
         public static float Range(float min, float max) => min + (float)Generator.NextDouble() * (max - min);
         public static float value => (float)Generator.NextDouble();
-        public static void InitState(int seed) => Generator = new System.Random(seed);
     }
 }
