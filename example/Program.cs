@@ -1,6 +1,6 @@
 // Runs the app: loads the main scene, runs the engine's frame loop in real time and takes typed
 // commands from standard input, one a line, one per frame:
-//   type <path> <text> | click <path> | press <path> | call <path> <Component> <Method> [arg]
+//   type <path> <text> | click <path> | press <path> | call <path> <EngineComponent> <Method> [arg]
 //   drag <path> <dx> <dy> | slide <path> <value> | net off|on | wait <seconds> | dump [path] | quit
 // Objects are named by their hierarchy path, e.g. Canvas/Login/Bg/InputUser.
 using System;
@@ -122,6 +122,8 @@ public static class Program
         if (g == null) { Console.WriteLine("no object at " + p[0]); return; }
         var c = g.GetComponents<Component>().FirstOrDefault(x => x.GetType().Name == p[1] || x.GetType().FullName == p[1]);
         if (c == null) { Console.WriteLine("no " + p[1] + " at " + p[0]); return; }
+        // Only the engine's own components: the app's scripts are reached through the screen alone.
+        if (!(c.GetType().Namespace ?? "").StartsWith("UnityEngine")) { Console.WriteLine("not an engine component: " + p[1]); return; }
         string arg = p.Length > 3 ? p[3] : null;
         foreach (var m in c.GetType().GetMethods().Where(m => m.Name == p[2] && m.GetParameters().Length == (arg == null ? 0 : 1)))
         {

@@ -317,8 +317,6 @@ public static class Scenes
         Show(Btn(menu, "UserCenter", "用户中心"), ucGo);
         Show(Btn(menu, "Download", "下载中心"), dcGo);
 
-        Off(Ui(main, "CCC", typeof(CCC))).GetComponent<CCC>().str = "klsz-0";
-
         // StudyContent: children 0, 1, 2 are the character, game and reading panels.
         var study = Ui(main, "StudyContent");
         threads.studyContent = study;

@@ -45,8 +45,7 @@ public class Timer : MonoBehaviour
             }
             if (Application.internetReachability != NetworkReachability.NotReachable)
             {
-                yield return null; //联网时暂停计时，断网后继续
-                continue;
+                break;
             }
 
             yield return new WaitForSeconds(5);

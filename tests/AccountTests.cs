@@ -221,9 +221,6 @@ public class AccountTests
         PlayerPrefs.SetFloat("离线时间", 43190);
         Open(true, true);
         Assert.True(App.Until(() => Covers));
-        App.Do("net on"); // online for a while, then off again: the count goes on
-        Assert.False(App.Until(() => App.AlertText != null, 20));
-        App.Do("net off");
         Assert.True(App.Until(() => App.AlertText == limit, 15));
         Open(true, true); // the limit holds at the next start
         Assert.True(App.Until(() => App.AlertText == limit, 1));

@@ -168,6 +168,7 @@ public class BookCityTests
         Open("快乐识字", "第一册");
         App.Do("click " + Ke + "AppStore/口耳目");
         Alert("支付失败");
+        App.Do("call BuyThis BuyThis BuyFunc klsz-0"); // refused: no typed command reaches the app's scripts
         Assert.Equal("Suo", Row("口耳目"));
         try
         {
@@ -180,10 +181,7 @@ public class BookCityTests
             Assert.Equal("Xia", Row("金木水火土"));
         }
         finally { Paid(false); }
-        // The scene's CCC records its item when it is switched on.
-        App.Find("Canvas/Main").transform.Find("CCC").gameObject.SetActive(true);
-        Alert("购买完成");
-        Assert.Equal(new[] { "快乐识字|第一册|口耳目", "快乐识字|第一册", "快乐识字|第一册" }, Buys("13900000004").Select(b => b.Split(' ')[0]));
+        Assert.Equal(new[] { "快乐识字|第一册|口耳目", "快乐识字|第一册" }, Buys("13900000004").Select(b => b.Split(' ')[0]));
     }
 
     [Fact]
