@@ -2,42 +2,61 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
-// Hanzi -> toneless pinyin. Table Resources/pinyin.txt: one line per syllable, "ren人认...".
+//汉字转拼音（不带声调）。拼音表 Resources/pinyin.txt：每行一个音节，如 "ren人认..."
 public static class ChineseAndPinyin
 {
-    static Dictionary<char, string> map;
+    private static Dictionary<char, string> pinyinMap;
 
-    static string Py(char c)
+    //单个汉字的拼音，首字母大写；表中没有的字符原样返回
+    private static string GetPinyin(char character)
     {
-        if (map == null)
+        if (pinyinMap == null)
         {
-            map = new Dictionary<char, string>();
-            foreach (string l in Resources.Load<TextAsset>("pinyin").text.Split('\n'))
+            pinyinMap = new Dictionary<char, string>();
+            foreach (string line in Resources.Load<TextAsset>("pinyin").text.Split('\n'))
             {
-                int i = 0;
-                while (i < l.Length && l[i] >= 'a' && l[i] <= 'z') i++;
-                if (i == 0) continue;
-                string s = char.ToUpper(l[0]) + l.Substring(1, i - 1);
-                for (; i < l.Length; i++) if (l[i] > 127) map[l[i]] = s;
+                int index = 0;
+                while (index < line.Length && line[index] >= 'a' && line[index] <= 'z')
+                {
+                    index++;
+                }
+                if (index == 0)
+                {
+                    continue;
+                }
+                string syllable = char.ToUpper(line[0]) + line.Substring(1, index - 1);
+                for (; index < line.Length; index++)
+                {
+                    if (line[index] > 127)
+                    {
+                        pinyinMap[line[index]] = syllable;
+                    }
+                }
             }
         }
-        string r;
-        return map.TryGetValue(c, out r) ? r : c.ToString();
+        string pinyin;
+        return pinyinMap.TryGetValue(character, out pinyin) ? pinyin : character.ToString();
     }
 
-    // "认字12" -> "RenZi12"
-    public static string Get(string s)
+    //全拼："认字12" -> "RenZi12"
+    public static string Get(string text)
     {
-        var b = new StringBuilder();
-        foreach (char c in s ?? "") b.Append(Py(c));
-        return b.ToString();
+        StringBuilder builder = new StringBuilder();
+        foreach (char character in text ?? "")
+        {
+            builder.Append(GetPinyin(character));
+        }
+        return builder.ToString();
     }
 
-    // "认字" -> "RZ"
-    public static string GetFirst(string s)
+    //首字母："认字" -> "RZ"
+    public static string GetFirst(string text)
     {
-        var b = new StringBuilder();
-        foreach (char c in s ?? "") b.Append(Py(c)[0]);
-        return b.ToString();
+        StringBuilder builder = new StringBuilder();
+        foreach (char character in text ?? "")
+        {
+            builder.Append(GetPinyin(character)[0]);
+        }
+        return builder.ToString();
     }
 }

@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace cn.SMSSDK.Unity
 {
-    public enum CodeType { SMS, Voice }
+    public enum CodeType { SMS }
     public enum ActionType { GetVerificationCode = 1, CommitVerificationCode = 2 }
 
     public interface SMSSDKHandler

@@ -23,27 +23,15 @@ namespace UnityEngine.Networking
     public class MultipartFormDataSection : IMultipartFormSection
     {
         public MultipartFormDataSection(string name, string data) { sectionName = name; sectionData = Encoding.UTF8.GetBytes(data ?? ""); }
-        public MultipartFormDataSection(string data) : this(null, data) { }
         public string sectionName { get; }
         public byte[] sectionData { get; }
         public string fileName => null;
         public string contentType => "text/plain; charset=utf-8";
     }
 
-    public class MultipartFormFileSection : IMultipartFormSection
-    {
-        public MultipartFormFileSection(string name, byte[] data, string fileName, string contentType)
-        { sectionName = name; sectionData = data; this.fileName = fileName; this.contentType = contentType ?? "application/octet-stream"; }
-        public string sectionName { get; }
-        public byte[] sectionData { get; }
-        public string fileName { get; }
-        public string contentType { get; }
-    }
-
     public class UploadHandler : IDisposable
     {
         public byte[] data { get; protected set; }
-        public string contentType;
         public void Dispose() { }
     }
     public class UploadHandlerRaw : UploadHandler { public UploadHandlerRaw(byte[] data) { this.data = data; } }
@@ -74,14 +62,11 @@ namespace UnityEngine.Networking
 
     public class DownloadHandlerScript : DownloadHandler
     {
-        public DownloadHandlerScript() { }
         public DownloadHandlerScript(byte[] preallocatedBuffer) { }
     }
 
     public class DownloadHandlerTexture : DownloadHandlerBuffer
     {
-        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(data); return t; } }
-        public static Texture2D GetContent(UnityWebRequest www) => ((DownloadHandlerTexture)www.downloadHandler).texture;
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
@@ -105,18 +90,11 @@ namespace UnityEngine.Networking
         public string url, method;
         public UploadHandler uploadHandler;
         public DownloadHandler downloadHandler;
-        public bool chunkedTransfer, disposeDownloadHandlerOnDispose = true, disposeUploadHandlerOnDispose = true;
-        public int timeout;
+        public bool chunkedTransfer, disposeDownloadHandlerOnDispose = true;
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isDone { get; private set; }
-        public bool isNetworkError => error != null && responseCode == 0;
-        public bool isHttpError => responseCode >= 400;
         public ulong downloadedBytes { get; private set; }
-        public float downloadProgress => contentLength > 0 ? (float)downloadedBytes / contentLength : 0;
-
-        public UnityWebRequest() { }
-        public UnityWebRequest(string url) : this(url, kHttpVerbGET) { }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public UnityWebRequest(string url, string method, DownloadHandler d, UploadHandler u) : this(url, method) { downloadHandler = d; uploadHandler = u; }
 
@@ -132,11 +110,6 @@ namespace UnityEngine.Networking
                 if (s.fileName != null) m.Add(part, s.sectionName, s.fileName); else m.Add(part, s.sectionName);
             }
             r.content = m;
-            return r;
-        }
-        public static UnityWebRequest Post(string url, Dictionary<string, string> form)
-        {
-            var r = new UnityWebRequest(url, kHttpVerbPOST, new DownloadHandlerBuffer(), null) { content = new FormUrlEncodedContent(form) };
             return r;
         }
 
@@ -220,8 +193,6 @@ namespace UnityEngine.Networking
             Interlocked.Decrement(ref Loop.pendingIO);
         }
 
-        public void Abort() { cancel.Cancel(); error = "Request aborted"; Finish(); op?.Finish(); }
-
         public void Dispose()
         {
             if (!isDone) { cancel.Cancel(); Finish(); }
@@ -252,9 +223,6 @@ namespace UnityEngine
         public override bool keepWaiting => !isDone;
         public string error => isDone ? request.error : null;
         public string text => isDone && request.error == null ? request.downloadHandler.text : "";
-        public byte[] bytes => isDone ? request.downloadHandler.data : new byte[0];
-        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
-        public float progress => isDone ? 1 : request.downloadProgress;
         public void Dispose() => request.Dispose();
     }
 }

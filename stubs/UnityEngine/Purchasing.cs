@@ -2,18 +2,13 @@
 // no money. Initialization succeeds with the configured products; a purchase is answered unpaid
 // (OnPurchaseFailed, PaymentDeclined) on the next frame, unless a test sets StandInStore.TestPaid.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason
-    {
-        PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid,
-        UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown
-    }
+    public enum ProductType { Consumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum InitializationFailureReason { NoProductsAvailable }
+    public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
 
     public interface IStoreListener
     {
@@ -27,7 +22,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
     }
 
     public interface IExtensionProvider { }
@@ -50,13 +44,11 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition;
         public bool availableToPurchase = true;
         public string transactionID, receipt;
-        public bool hasReceipt => receipt != null;
     }
 
     public class ProductCollection
     {
         internal readonly Dictionary<string, Product> byId = new Dictionary<string, Product>();
-        public Product[] all => byId.Values.ToArray();
         public Product WithID(string id) => id != null && byId.TryGetValue(id, out var p) ? p : null;
     }
 
@@ -101,8 +93,6 @@ namespace UnityEngine.Purchasing
         public ProductCollection products { get; } = new ProductCollection();
 
         internal StandInStore(IStoreListener listener) { this.listener = listener; }
-
-        public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));
 
         public void InitiatePurchase(Product product)
         {

@@ -14,10 +14,9 @@ using Newtonsoft.Json.Serialization;
 namespace UnityEngine
 {
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
-    public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-    public enum LogType { Error, Assert, Warning, Log, Exception }
-    public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
+    public enum ScreenOrientation { Portrait = 1, LandscapeLeft = 3 }
+    public enum LogType { Error, Warning, Log, Exception }
+    public static class SleepTimeout { public const int NeverSleep = -1; }
 
     public static class Application
     {
@@ -27,9 +26,6 @@ namespace UnityEngine
         public static int targetFrameRate = 30;
         public static string persistentDataPath => persistent ??= Path.GetFullPath(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") ?? "persistent");
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string dataPath => AppContext.BaseDirectory;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isMobilePlatform => true;
         public static NetworkReachability internetReachability =>
             NetworkOff ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -44,25 +40,18 @@ namespace UnityEngine
         public static int width = 1080, height = 1920;
         public static ScreenOrientation orientation = ScreenOrientation.Portrait;
         public static int sleepTimeout;
-        public static float dpi = 320;
     }
 
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier => Environment.GetEnvironmentVariable("UNITY_DEVICE_ID") ?? "stand-in-device";
-        public static string deviceModel => "stand-in";
     }
 
     public static class Input
     {
         public static bool GetKeyDown(KeyCode key) => false;
-        public static bool GetKey(KeyCode key) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButton(int button) => false;
-        public static Vector3 mousePosition => Vector3.zero;
-        public static int touchCount => 0;
     }
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Home = 278 }
+    public enum KeyCode { Space = 32 }
 
     public class Logger
     {
@@ -80,11 +69,8 @@ namespace UnityEngine
             Application.Logged(s, t);
         }
         public static void Log(object m) => Write(m, LogType.Log);
-        public static void Log(object m, Object context) => Write(m, LogType.Log);
-        public static void LogFormat(string f, params object[] a) => Write(string.Format(f, a), LogType.Log);
         public static void LogWarning(object m) => Write(m, LogType.Warning);
         public static void LogError(object m) => Write(m, LogType.Error);
-        public static void LogError(object m, Object context) => Write(m, LogType.Error);
         public static void LogException(Exception e) => Write(e, LogType.Exception);
     }
 
@@ -109,9 +95,6 @@ namespace UnityEngine
         public static void SetString(string key, string v) => Set(key, 's', v);
         public static void SetInt(string key, int v) => Set(key, 'i', v.ToString());
         public static void SetFloat(string key, float v) => Set(key, 'f', v.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
@@ -124,11 +107,9 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] data;
-        public TextAsset() : this("") { }
         public TextAsset(string text) { data = System.Text.Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text => System.Text.Encoding.UTF8.GetString(data);
-        public byte[] bytes => data;
     }
 
     public class ScriptableObject : Object
@@ -247,15 +228,11 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float h = 8) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1;
+        public Type m_Type0;
         public RequireComponent(Type t) { m_Type0 = t; }
-        public RequireComponent(Type t, Type t2) { m_Type0 = t; m_Type1 = t2; }
     }
 }

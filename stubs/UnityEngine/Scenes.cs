@@ -16,9 +16,7 @@ namespace UnityEngine.SceneManagement
         internal readonly List<GameObject> roots = new List<GameObject>();
         public string name { get; internal set; }
         public bool isLoaded { get; internal set; } = true;
-        public int rootCount => roots.Count;
         public GameObject[] GetRootGameObjects() => roots.ToArray();
-        public bool IsValid() => isLoaded;
     }
 
     public static class SceneManager
@@ -31,7 +29,6 @@ namespace UnityEngine.SceneManagement
         static Scene active = scenes[0];
         static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> pending = new List<(string, LoadSceneMode, AsyncOperation)>();
 
-        public static int sceneCount => scenes.Count;
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         internal static IEnumerable<GameObject> AllRoots() => scenes.Append(DontDestroy).SelectMany(s => s.roots).ToArray();
@@ -42,12 +39,6 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string name) => LoadScene(name, LoadSceneMode.Single);
         public static void LoadScene(string name, LoadSceneMode mode) => pending.Add((name, mode, new AsyncOperation()));
-        public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            var op = new AsyncOperation();
-            pending.Add((name, mode, op));
-            return op;
-        }
 
         public static AsyncOperation UnloadSceneAsync(string name)
         {

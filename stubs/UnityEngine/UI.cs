@@ -9,7 +9,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     /// <summary>A call wired in the scene (the host's part): a target object, a method name and an
     /// optional argument. Instantiate copies it, pointed at the copied target.</summary>
@@ -27,7 +26,6 @@ namespace UnityEngine.Events
         public List<PersistentCall> persistentCalls = new List<PersistentCall>();
         [NonSerialized] internal List<Delegate> listeners = new List<Delegate>();
         public void RemoveAllListeners() => listeners.Clear();
-        public int GetPersistentEventCount() => persistentCalls.Count;
         /// <summary>The stand-in's own: wires a scene call, as the editor's event list does.</summary>
         public void AddPersistentListener(Object target, string methodName, object argument = null) =>
             persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
@@ -50,7 +48,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void Invoke() => Fire(new object[0]);
     }
 
@@ -58,7 +55,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
         public void Invoke(T0 arg0) => Fire(new object[] { arg0 });
     }
 }
@@ -67,47 +63,37 @@ namespace UnityEngine.EventSystems
 {
     public interface IEventSystemHandler { }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag }
+    public enum EventTriggerType { PointerDown, PointerClick, Drag, BeginDrag, EndDrag }
 
     public class EventSystem : Behaviour
     {
         public static EventSystem current { get; set; }
-        public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject g) => currentSelectedGameObject = g;
-        public bool IsPointerOverGameObject() => false;
     }
 
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public GameObject selectedObject;
     }
 
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public enum InputButton { Left, Right, Middle }
-        public Vector2 position, delta, pressPosition;
-        public InputButton button;
-        public int clickCount = 1, pointerId;
-        public GameObject pointerPress, pointerEnter;
+        public Vector2 delta;
     }
 
     /// <summary>An EventTrigger's entries, as the editor wires them; the host fires them by type.</summary>
-    public class EventTrigger : Behaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class EventTrigger : Behaviour, IPointerDownHandler, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         [Serializable] public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
         [Serializable] public class Entry { public EventTriggerType eventID; public TriggerEvent callback = new TriggerEvent(); }
         public List<Entry> triggers = new List<Entry>();
         void Fire(EventTriggerType t, BaseEventData d) { foreach (var e in triggers.Where(e => e.eventID == t).ToArray()) e.callback.Invoke(d); }
         public void OnPointerDown(PointerEventData d) => Fire(EventTriggerType.PointerDown, d);
-        public void OnPointerUp(PointerEventData d) => Fire(EventTriggerType.PointerUp, d);
         public void OnPointerClick(PointerEventData d) => Fire(EventTriggerType.PointerClick, d);
         public void OnBeginDrag(PointerEventData d) => Fire(EventTriggerType.BeginDrag, d);
         public void OnDrag(PointerEventData d) => Fire(EventTriggerType.Drag, d);
@@ -118,7 +104,6 @@ namespace UnityEngine.EventSystems
     {
         public delegate void EventFunction<T>(T handler, BaseEventData eventData);
         public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, d) => h.OnPointerDown((PointerEventData)d);
-        public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, d) => h.OnPointerUp((PointerEventData)d);
         public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, d) => h.OnPointerClick((PointerEventData)d);
         public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, d) => h.OnBeginDrag((PointerEventData)d);
         public static readonly EventFunction<IDragHandler> dragHandler = (h, d) => h.OnDrag((PointerEventData)d);
@@ -140,13 +125,6 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public int sortingOrder;
-        public bool overrideSorting;
-        public Camera worldCamera;
-    }
-    public class CanvasGroup : Behaviour
-    {
-        public float alpha = 1;
-        public bool interactable = true, blocksRaycasts = true;
     }
 }
 
@@ -164,39 +142,28 @@ namespace UnityEngine.UI
     public class Graphic : Behaviour
     {
         public Color color = Color.white;
-        public Material material;
-        public bool raycastTarget = true;
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => color.a = alpha;
-        public void SetNativeSize() { }
     }
     public class MaskableGraphic : Graphic { }
 
     public class Text : MaskableGraphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public Sprite sprite, overrideSprite;
-        public Type type;
+        public Sprite sprite;
         public float fillAmount = 1;
-        public bool preserveAspect, fillClockwise = true;
     }
 
     public class RawImage : MaskableGraphic
     {
         public Texture texture;
-        public Rect uvRect = new Rect(0, 0, 1, 1);
     }
 
     public class Selectable : Behaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
-        public bool IsInteractable() => interactable;
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -209,14 +176,10 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ToggleGroup : Behaviour { public bool allowSwitchOff; }
-
     public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
-        public ToggleGroup group;
-        public Graphic graphic;
         [SerializeField] bool m_IsOn = true;
         public bool isOn
         {
@@ -232,14 +195,13 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum ContentType { Standard, Password }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
         public ContentType contentType;
         public int characterLimit;
-        public Graphic placeholder;
         public Text textComponent;
         [SerializeField] string m_Text = "";
         public string text
@@ -275,7 +237,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-        public float normalizedValue { get => maxValue == minValue ? 0 : (value - minValue) / (maxValue - minValue); set => this.value = minValue + value * (maxValue - minValue); }
     }
 
     public class ScrollRect : Behaviour
@@ -283,7 +244,7 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         public RectTransform content;
-        public bool horizontal = true, vertical = true;
+        public bool horizontal = true;
         [SerializeField] Vector2 m_Position = new Vector2(0, 1);
         public Vector2 normalizedPosition
         {
@@ -299,11 +260,10 @@ namespace UnityEngine.UI
             content.localPosition = new Vector3(-m_Position.x * Math.Max(0, w - view.sizeDelta.x), content.localPosition.y, 0);
         }
         public float horizontalNormalizedPosition { get => m_Position.x; set => normalizedPosition = new Vector2(value, m_Position.y); }
-        public float verticalNormalizedPosition { get => m_Position.y; set => normalizedPosition = new Vector2(m_Position.x, value); }
     }
 
     public class LayoutGroup : Behaviour { }
-    public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize, spacing; }
+    public class GridLayoutGroup : LayoutGroup { }
     public class VerticalLayoutGroup : LayoutGroup { }
     public class HorizontalLayoutGroup : LayoutGroup
     {
@@ -315,6 +275,4 @@ namespace UnityEngine.UI
                 if (c.gameObject.activeSelf) { c.localPosition = new Vector3(x, c.localPosition.y, 0); x += c.sizeDelta.x; }
         }
     }
-    public class ContentSizeFitter : Behaviour { }
-    public class Mask : Behaviour { }
 }
