@@ -92,14 +92,10 @@ namespace UnityEngine
         public static double timeAsDouble { get; private set; }
         public static float time => (float)timeAsDouble;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
         {
-            unscaledDeltaTime = dt;
-            unscaledTime += dt;
             deltaTime = dt * timeScale;
             timeAsDouble += deltaTime;
             frameCount++;

@@ -82,8 +82,7 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, object> props = new Dictionary<string, object>();
-        public Material(Shader shader) { this.shader = shader; }
-        public Shader shader;
+        public Material(Shader shader) { }
         public Color color = Color.white;
         public Texture mainTexture;
         public void SetFloat(string n, float f) => props[n] = f;
