@@ -172,6 +172,7 @@ public class AndroidBuy : MonoBehaviour
             Debug.Log("Http 请求失败");
             Debug.Log(unityWeb.error);
         }
+        unityWeb.Dispose();
     }
 
 

@@ -217,10 +217,10 @@ public class BookShow : SerializedMonoBehaviour
 
                         GetBookPrice(0);
 
+
+
+                        SaveLocationBookDataFunction(EncryptWithMD5(str));
                     }
-
-
-                    SaveLocationBookDataFunction(EncryptWithMD5(str));
 
 
 

@@ -100,6 +100,7 @@ public class ConnectWIFI : MonoBehaviour
             if (ss == "")
             {
                 Debug.Log("返回值为空");
+                StartCoroutine(Interval60Second());
                 return;
             }
 
@@ -121,6 +122,10 @@ public class ConnectWIFI : MonoBehaviour
                     StartCoroutine(QUIT());
 
 
+                    break;
+
+                default:
+                    StartCoroutine(Interval60Second());
                     break;
 
             }

@@ -93,6 +93,10 @@ public class DownloadOne : MonoBehaviour
         }
         Web.WebFileManage.Instance.GetStringFunc(Config.GetServerFileInfo, infoForm, (string s) =>
         {
+            if (this == null)
+            {
+                return; //文件信息返回前已暂停
+            }
             print("长度:" + s);
             DownloadMessage message = JsonUtility.FromJson<DownloadMessage>(s);
             bundleSize = long.Parse(message.Size);
@@ -238,8 +242,11 @@ public class DownloadOne : MonoBehaviour
         if (Download.DownloadNow.ContainsKey(index))
         {
             Debug.Log("下载中暂停");
-            fs.Close();
-            BookShow.Instance.ldm_dic[record.name] = (float)record.size;
+            if (fs != null) //文件信息返回后才开始写入
+            {
+                fs.Close();
+                BookShow.Instance.ldm_dic[record.name] = (float)record.size;
+            }
             Download.DownloadProcessFlag[path + ResourceName] = false;
             Download.DownloadNow.Remove(index);
             if (Download.DownloadWait.Count != 0)

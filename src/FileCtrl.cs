@@ -1,6 +1,6 @@
 /*
  * Wraps a FileStream for whole-file byte storage. A constructor creates the folder if needed and
- * opens or creates the file. Read returns everything from the current position to the end, Write
+ * opens or creates the file. Read returns the whole file, Write
  * replaces the whole content, and Close must be called to release the handle. createFilestream is
  * a static helper that returns a raw stream instead.
  */
@@ -68,9 +68,10 @@ public class FileCtrl
 
     public byte[] Read()
     {
-        // The buffer is sized to the full length; on a freshly opened stream the position is 0, so
-        // this reads the whole file.
+        // The buffer is sized to the full length and the read starts at 0, so this reads the whole
+        // file, also after a Write.
         byte[] t_bytes = new byte[_fs.Length];
+        _fs.Seek(0, SeekOrigin.Begin);
         _fs.Read(t_bytes, 0, t_bytes.Length);
         _fs.Flush();
         return t_bytes;

@@ -132,6 +132,11 @@ public class Forget : MonoBehaviour
             Alert.instance.ShowAlert2("密码格式为6-16位数字和字母的组合");
             return;
         }
+        if (InputField_OldPassWord.text != InputField_NewPassWord.text)
+        {
+            Alert.instance.ShowAlert2("两次密码不一致");
+            return;
+        }
 
         SMSManager.Instance.CommitVerificationCodeFind(InputField_User.text, InputField_YZM.text);
     }

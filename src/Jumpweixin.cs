@@ -61,8 +61,8 @@ public class Jumpweixin : MonoBehaviour
             System.IO.Directory.CreateDirectory(CameraPath);
         }
         System.IO.File.WriteAllBytes(string.Format("{0}/{1}.jpg", CameraPath, "ixlatix365"), bytes);
-        // The folder is scanned after writing so the new file shows up in the gallery.
-        ScanFile(new[] { CameraPath });
+        // The file is scanned after writing so it shows up in the gallery.
+        ScanFile(new[] { string.Format("{0}/{1}.jpg", CameraPath, "ixlatix365") });
     }
 
     public void ScanFile(string[] path)

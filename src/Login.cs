@@ -206,7 +206,7 @@ public class Login : MonoBehaviour
         }
         else
         {
-            PlayerPrefs.SetString("PassWord", InputPasswd.text);
+            PlayerPrefs.SetString("PassWord", "");
             PlayerPrefs.SetInt("IsOn", 0);
         }
 

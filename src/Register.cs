@@ -66,6 +66,7 @@ public class Register : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
         string aa = www.text;
+        www.Dispose();
         print("经销商" + aa);
         print("经销商长度" + aa.Length);
         dis = aa;

@@ -109,7 +109,8 @@ public class UserCenter : MonoBehaviour
                 Alert.instance.ShowAlert2("新密码为空");
                 return;
             }
-            if (oldMiMa.text != PlayerPrefs.GetString("PassWord"))
+            //未保存密码时由服务器核对旧密码
+            if (PlayerPrefs.GetString("PassWord") != "" && oldMiMa.text != PlayerPrefs.GetString("PassWord"))
             {
                 Alert.instance.ShowAlert2("旧密码不正确");
                 return;
@@ -127,7 +128,7 @@ public class UserCenter : MonoBehaviour
             List<IMultipartFormSection> muti = new List<IMultipartFormSection>()
             {
                 new MultipartFormDataSection("PhoneNumber", user),
-                new MultipartFormDataSection("OldOne", EncryptWithMD5(PlayerPrefs.GetString("PassWord"))),
+                new MultipartFormDataSection("OldOne", EncryptWithMD5(oldMiMa.text)),
                 new MultipartFormDataSection("NewOne", EncryptWithMD5(ensureMiMa.text))
             };
             WebFileManage.Instance.GetStringFunc(Config.FindPasswd, muti, (s) =>
@@ -137,7 +138,10 @@ public class UserCenter : MonoBehaviour
                 {
                     case "Gen":
                         Alert.instance.ShowAlert2(returnState.Info);
-                        PlayerPrefs.SetString("PassWord", ensureMiMa.text);
+                        if (PlayerPrefs.GetInt("IsOn") == 1)
+                        {
+                            PlayerPrefs.SetString("PassWord", ensureMiMa.text);
+                        }
                         xiugai_UI.SetActive(false);
                         break;
 

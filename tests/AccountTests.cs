@@ -65,6 +65,7 @@ public class AccountTests
         LogIn("13800000001", "abc123");
         Open(true);
         Assert.Equal(("13800000001", ""), (Text(L + "InputUser"), Text(L + "InputPasswd")));
+        Assert.Equal("", PlayerPrefs.GetString("PassWord")); // nor kept on the device
     }
 
     [Fact]
@@ -136,7 +137,9 @@ public class AccountTests
         Click(L + "Button_ForgetPasswd");
         Type(F, "InputField_User 13800000004");
         Click(F + "Button_GetYZM");
-        Type(F, "InputField_YZM 0000", "InputField_OldPassWord xyz789", "InputField_NewPassWord xyz789");
+        Type(F, "InputField_YZM 0000", "InputField_OldPassWord xyz789", "InputField_NewPassWord xyz788");
+        Click(F + "Button_Submit", "两次密码不一致");
+        Type(F, "InputField_NewPassWord xyz789");
         Click(F + "Button_Submit", "验证码有误");
         Type(F, "InputField_YZM " + SMSSDK.SentCodes["13800000004"]);
         Click(F + "Button_Submit", "密码修改成功");
@@ -166,7 +169,7 @@ public class AccountTests
         Click(U + "ChangePassword");
         Type(X, "oldMiMa abc999", "newMiMa new456", "ensureMiMa new456");
         Click(X + "ensureChange", "旧密码不正确");
-        // Changed meanwhile on another device: the local check passes, the server refuses.
+        // Changed meanwhile on another device: the server refuses the old one.
         Server("changepw", "PhoneNumber", "13800000005", "NewOne", Md5("other1"));
         Type(X, "oldMiMa abc123");
         Click(X + "ensureChange", "旧密码不正确");
@@ -174,6 +177,7 @@ public class AccountTests
         Server("changepw", "PhoneNumber", "13800000005", "NewOne", Md5("abc123"));
         Click(X + "ensureChange", "密码修改成功");
         Assert.True(CanLogIn("13800000005", "new456"));
+        Assert.Equal("", PlayerPrefs.GetString("PassWord")); // 记住密码 is off
         Assert.Null(GameObject.Find(X));
         Click(U + "logout");
         Assert.True(App.Until(() => LoginOpen && !MainOpen));
@@ -218,6 +222,9 @@ public class AccountTests
         App.Do("net on");
         LogIn("13800000007", "abc123");
         Assert.True(App.Until(() => Covers));
+        Open(true);
+        LogIn("13800000007", "abc123");
+        App.Do("net off"); // the book list does not come: the local one stays
         PlayerPrefs.SetFloat("离线时间", 43190);
         Open(true, true);
         Assert.True(App.Until(() => Covers));

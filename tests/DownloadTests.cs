@@ -58,6 +58,10 @@ public class DownloadTests
     {
         Open("13700000002");
         App.Do("click " + Rz);
+        Download.DownloadNow["0|0|0|0"].StopDownload(); // before the archive's size has come back
+        App.Do("wait 1");
+        Assert.Equal((0, true, false), (Download.DownloadNow.Count, Paused(Rz), File.Exists(Local("认字"))));
+        App.Do("click " + Rz);
         Assert.True(App.Until(FlagUp));
         App.Do("click " + Rz);
         Assert.Equal((0, false, true), (Download.DownloadNow.Count, Downloading(Rz), Paused(Rz)));

@@ -280,6 +280,7 @@ public class LessonTests
         Click(City + "Menu/UserCenter");
         Click(Main + "UserCenter/Follow");
         Assert.True(File.Exists(pic));
+        Assert.Contains("Android stand-in: media scan of " + pic, logs);
         Click(Main + "UserCenter/WeChat/JumpWeiXin");
         Assert.Contains("Application.OpenURL http://www.kids-school.example/tuiguang", logs);
     }

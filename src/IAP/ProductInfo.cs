@@ -26,7 +26,8 @@ namespace IAP
         }
         public string GetBookName(string bookid)
         {
-           return bookDatas.Find(e => bookid.Contains(e.BookId)).name;
+           BookData book = bookDatas.Find(e => e.eName == BookData.GetId(bookid)[0]);
+           return book == null ? null : book.name;
         }
 
     }

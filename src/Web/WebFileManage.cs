@@ -115,8 +115,8 @@ namespace Web
             if (www.isDone && www.error == null)
             {
                 unityWebRequestEvent(this, new UnityWebRequestEventArgs(www));
-                www.Dispose();
             }
+            www.Dispose();
         }
         #endregion
 
@@ -155,6 +155,7 @@ namespace Web
                  fc.Close();
              };
             yield return StartCoroutine(this.CommitToServerByGetMethod(url, wwwForm, _action, ConmunicateType.Texture));
+            fc.Close();
             textureAction.Invoke(texture2D);
         }
         #endregion
@@ -221,10 +222,7 @@ namespace Web
             if (!end)
             {
                 fs.Close();
-                if (wwwTest.isDone && wwwTest.error == null)
-                {
-                    wwwTest.Dispose();
-                }
+                wwwTest.Dispose();
                 completeAction();
             }
         }
@@ -261,8 +259,8 @@ namespace Web
                     if (www.isDone && www.error == null)
                     {
                         unityWebRequestEvent(this, a);
-                        www.Dispose();
                     }
+                    www.Dispose();
                     break;
                 case ConmunicateType.Texture:
 
@@ -273,8 +271,8 @@ namespace Web
                     if (www.isDone && www.error == null)
                     {
                         unityWebRequestEvent(this, b);
-                        www.Dispose();
                     }
+                    www.Dispose();
                     break;
                 default:
                     break;
@@ -300,6 +298,7 @@ namespace Web
             {
                 unityWebRequestEvent(this, a);
             }
+            www.Dispose();
         }
 
         private void Awake()

@@ -59,7 +59,7 @@ namespace Lannera.Script
                     zipFile.AlternateEncodingUsage = Ionic.Zip.ZipOption.AsNecessary;
                     foreach (var VARIABLE in targetFileName)
                     {
-                        zipFile.AddFile(VARIABLE);
+                        zipFile.AddFile(VARIABLE).Password = password != "" ? password : null;
                     }
 
                     zipFile.Save();
@@ -132,8 +132,9 @@ namespace Lannera.Script
                     zip.Save(targetFileName);
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                Debug.Log(ex.Message);
                 ok = false;
             }
             return ok;
@@ -161,6 +162,7 @@ namespace Lannera.Script
                     }
 
                     zip1[targetFileName].Extract(stream);
+                    stream.Position = 0;
                     return stream;
                 }
             }
