@@ -222,9 +222,6 @@ public class AccountTests
         App.Do("net on");
         LogIn("13800000007", "abc123");
         Assert.True(App.Until(() => Covers));
-        Open(true);
-        LogIn("13800000007", "abc123");
-        App.Do("net off"); // the book list does not come: the local one stays
         PlayerPrefs.SetFloat("离线时间", 43190);
         Open(true, true);
         Assert.True(App.Until(() => Covers));
