@@ -129,7 +129,7 @@ public class Character_LaChe : SerializedMonoBehaviour, IPointerDownHandler
     {
         for (int i = 0; i < flag.Length; i++)
         {
-            flag[0].SetActive(false);
+            flag[i].SetActive(false);
         }
 
         GameManage_LaChe.instance.DoRightCheck(this);

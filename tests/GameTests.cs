@@ -148,9 +148,11 @@ public class GameTests
     public void LaCheHidesEachFoundCharactersFlagAndPullsTheCart()
     {
         var g = Open("GameManage_LaChe", Five);
-        bool paused = false;
-        PlayAll(Five, () => paused |= g.player.speed == 0);
-        Assert.True(paused);
+        var chars = (List<Character_LaChe>)g.allCharacters;
+        chars.ForEach(c => c.flag = new[] { c.flag[0], UnityEngine.Object.Instantiate(c.flag[0], c.flag[0].transform.parent) });
+        bool paused = false, split = false;
+        PlayAll(Five, () => { paused |= g.player.speed == 0; split |= chars.Any(c => c.flag[0].activeSelf != c.flag[1].activeSelf); });
+        Assert.True(paused && !split);
         Assert.DoesNotContain(Enumerable.Range(0, 3), i => On("Slot" + i + "/flag"));
         Assert.Subset(Heard, new HashSet<string> { "ye", "浇水", "caomei" });
         Assert.Equal(("ToLook2", false), ((string)g.player.CurrentState, On("flag_end")));
