@@ -66,7 +66,7 @@ public class GameManage_multiple : SerializedMonoBehaviour
     public void GameStartFunc()
     {
         instance = this;
-        allCharacters.ForEach((e) => { e.gameObject.SetActive(true); });
+        allCharacters.ForEach((e) => { e.gameObject.SetActive(false); });
         this.CharacterDatas = data.Characters.Select((e) => { return e; }).ToList();
         
         CharacterDatas.ForEach((e) => { if (!AudioClips.ContainsKey(e.CharacterName)) { AudioClips.Add(e.CharacterName, e.CharAudio); } });
@@ -319,10 +319,13 @@ public class GameManage_multiple : SerializedMonoBehaviour
         }
         TangYuan.ForEach((e) =>
         {
-            for (int i = 0; i < YanSe[0].Length; i++)
+            if (YanSe.Length != 0)
             {
-                e.GetComponent<Renderer>().materials[i].CopyPropertiesFromMaterial(YanSe[0][i]);
+                for (int i = 0; i < YanSe[0].Length; i++)
+                {
+                    e.GetComponent<Renderer>().materials[i].CopyPropertiesFromMaterial(YanSe[0][i]);
 
+                }
             }
         });
         flag.ForEach((e) =>

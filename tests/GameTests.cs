@@ -96,6 +96,18 @@ public class GameTests
         Assert.Equal(new[] { 0, 1, 2 }, models.OrderBy(i => i));
         Assert.DoesNotContain(Enumerable.Range(0, 3), i => On("Slot" + i + "/Model"));
         Assert.Equal("ToLook2", (string)g.player.CurrentState);
+
+        // A first round shorter than the slots, and no colours: the spare slot stays hidden, the game ends.
+        g = Open("GameManage_multiple", Five);
+        g.num = new[] { 2, 3 };
+        g.YanSe = new Material[0][];
+        while (Until(() => End.activeSelf || Ready() && !string.IsNullOrEmpty(Right)) && !End.activeSelf)
+        {
+            Assert.DoesNotContain(Shown(), s => s.slot >= g.num[g._currentStep]);
+            string right = Right;
+            Tap(s => s.zi == right);
+        }
+        Assert.True(End.activeSelf);
     }
 
     [Fact]
