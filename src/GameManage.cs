@@ -82,7 +82,7 @@ public class GameManage : SerializedMonoBehaviour
     public void GameStartFunc()
     {
         instance = this;
-        allCharacters.ForEach(e => e.gameObject.SetActive(true));
+        allCharacters.ForEach(e => e.gameObject.SetActive(false));
         CharacterDatas = data.Characters.Select(e => e).ToList();
         CharacterDatas.ForEach(e => { if (!AudioClips.ContainsKey(e.CharacterName)) AudioClips.Add(e.CharacterName, e.CharAudio); });
         Characters = CharacterDatas.Select(e => e.CharacterName).ToList();

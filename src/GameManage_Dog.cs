@@ -46,7 +46,7 @@ public class GameManage_Dog : SerializedMonoBehaviour
     public void GameStartFunc()
     {
         instance = this;
-        allCharacters.ForEach(e => e.gameObject.SetActive(true));
+        allCharacters.ForEach(e => e.gameObject.SetActive(false));
         //读取数据
         CharacterDatas = data.Characters.Select(e => e).ToList();
         CharacterDatas.ForEach(e =>

@@ -49,7 +49,7 @@ public class GameManage_LaChe : SerializedMonoBehaviour
     public void GameStartFunc()
     {
         instance = this;
-        allCharacters.ForEach(e => { e.gameObject.SetActive(true); });
+        allCharacters.ForEach(e => { e.gameObject.SetActive(false); });
 
         CharacterDatas = data.Characters.Select(e => e).ToList();
         CharacterDatas.ForEach(e =>

@@ -51,7 +51,7 @@ public class GameManage_ShuYe : SerializedMonoBehaviour
     public void GameStartFunc()
     {
         instance = this;
-        allCharacters.ForEach(e => { e.gameObject.SetActive(true); });
+        allCharacters.ForEach(e => { e.gameObject.SetActive(false); });
 
         CharacterDatas = data.Characters.Select(e => e).ToList();
         CharacterDatas.ForEach(e =>

@@ -33,7 +33,7 @@ public class GameManage_TaiYang : SerializedMonoBehaviour
     public void GameStartFunc()
     {
         instance = this;
-        allCharacters.ForEach(e => e.gameObject.SetActive(true));
+        allCharacters.ForEach(e => e.gameObject.SetActive(false));
         for (int i = 0; i < huaM.Length; i++)
         {
             huaM[i].GetComponent<MeshRenderer>().material = TargetM[7];

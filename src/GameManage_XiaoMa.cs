@@ -36,7 +36,7 @@ public class GameManage_XiaoMa : SerializedMonoBehaviour
     public void GameStartFunc()
     {
         instance = this;
-        allCharacters.ForEach(e => e.gameObject.SetActive(true));
+        allCharacters.ForEach(e => e.gameObject.SetActive(false));
 
         CharacterDatas = data.Characters.Select(e => e).ToList();
 

@@ -134,7 +134,7 @@ public class GameManage_XiaoNiu : SerializedMonoBehaviour
         instance = this;
         allCharacters.ForEach(e =>
         {
-            e.gameObject.SetActive(true);
+            e.gameObject.SetActive(false);
         });
 
         CharacterDatas = data.Characters.Select(e => e).ToList();

@@ -164,7 +164,7 @@ public class GameManage_XiaoyYang : SerializedMonoBehaviour
         instance = this;
         allCharacters.ForEach(e =>
         {
-            e.gameObject.SetActive(true);
+            e.gameObject.SetActive(false);
         });
 
         CharacterDatas = data.Characters.Select(e => e).ToList();

@@ -71,7 +71,7 @@ public class GameManage_YueLiang: SerializedMonoBehaviour
         instance = this;
         allCharacters.ForEach((Character_YueLiang e) =>
         {
-            e.gameObject.SetActive(true);
+            e.gameObject.SetActive(false);
         });
         CharacterDatas = data.Characters.Select((e) => { return e; }).ToList();
         CharacterDatas.ForEach((e) => 

@@ -53,7 +53,7 @@ public class GameManage_Zhu: SerializedMonoBehaviour
         instance = this;
         allCharacters.ForEach((Character_Zhu e) =>
         {
-            e.gameObject.SetActive(true);
+            e.gameObject.SetActive(false);
         });
         rac = player.runtimeAnimatorController;
         rac.animationClips.ToList().ForEach((e) =>
