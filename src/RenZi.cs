@@ -47,8 +47,8 @@ public class RenZi : MonoBehaviour
         bgm.Stop();
 
         isFirst = false;
-        ziS = null;
-        videoS = null;
+        ziS = new string[0];
+        videoS = new string[0];
 
         next_UI.GetComponent<Image>().sprite = Resources.Load<Sprite>("right");
         mute.GetComponent<Image>().sprite = Resources.Load<Sprite>("sound");

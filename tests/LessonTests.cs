@@ -106,6 +106,14 @@ public class LessonTests
         File.Delete(Jie + "趣味阅读/第二册/一二三/RenZi/Er.mp4");
         Click(RZ + "List_P/list_UI/二");
         Assert.Equal("文件丢失，请重新进入", App.AlertText);
+        var thrown = new List<string>();
+        Application.logMessageReceived += (m, _, t) => { if (t == LogType.Exception) thrown.Add(m); };
+        var panel = App.Find(Main + "StudyContent/认字");
+        panel.SetActive(false);
+        File.Delete(Jie + "趣味阅读/第二册/一二三/RenZi/ZiData.txt");
+        panel.SetActive(true);
+        Assert.Equal("", Page());
+        Assert.Empty(thrown);
     }
 
     [Fact]
