@@ -250,8 +250,8 @@ public class MoviePlayerManager : MonoBehaviour
     {
         VolumeSlider.gameObject.SetActive(false);
         PlaySlider.gameObject.SetActive(false);
-        StopAllCoroutines();
-        StartCoroutine(HideLightSliderEnumerator());
+        StopCoroutine("HideLightSliderEnumerator");
+        StartCoroutine("HideLightSliderEnumerator");
     }
     IEnumerator HideLightSliderEnumerator()
     {
@@ -286,8 +286,8 @@ public class MoviePlayerManager : MonoBehaviour
     {
         LightnessSlider.gameObject.SetActive(false);
         PlaySlider.gameObject.SetActive(false);
-        StopAllCoroutines();
-        StartCoroutine(HideVolumeSliderEnumerator());
+        StopCoroutine("HideVolumeSliderEnumerator");
+        StartCoroutine("HideVolumeSliderEnumerator");
     }
 
     IEnumerator HideVolumeSliderEnumerator()
@@ -317,8 +317,8 @@ public class MoviePlayerManager : MonoBehaviour
     {
         LightnessSlider.gameObject.SetActive(false);
         VolumeSlider.gameObject.SetActive(false);
-        StopAllCoroutines();
-        StartCoroutine(HidePlaySliderEnumerator());
+        StopCoroutine("HidePlaySliderEnumerator");
+        StartCoroutine("HidePlaySliderEnumerator");
     }
 
     IEnumerator HidePlaySliderEnumerator()
@@ -340,7 +340,7 @@ public class MoviePlayerManager : MonoBehaviour
         PlaySlider.onValueChanged.AddListener(PlayToFrame);
         LightnessSlider.gameObject.SetActive(false);
         VolumeSlider.gameObject.SetActive(false);
-        StopAllCoroutines();
+        StopCoroutine("HidePlaySliderEnumerator");
     }
     public void PlaySliderDragging(BaseEventData ed)
     {
@@ -358,6 +358,7 @@ public class MoviePlayerManager : MonoBehaviour
     {
 
         player.Stop();
+        isClick = true;
         gameObject.SetActive(false);
     }
 }

@@ -177,6 +177,17 @@ public class LessonTests
         Assert.True(p.isPlaying);
         Click(V + "Close");
         Assert.False(p.isPlaying || m.gameObject.activeSelf);
+        // A new character plays after a brightness swipe or a close in the last one's first half second.
+        Click(RZ + "List_P/list_UI/月");
+        App.Do("wait 0.2");
+        App.Do("drag " + V + "MovieScreen/Left 0 -20");
+        App.Do("wait 1");
+        Click(RZ + "List_P/list_UI/水");
+        Assert.EndsWith("/Shui.mp4", p.url);
+        Click(V + "Close");
+        App.Do("wait 1");
+        Click(RZ + "List_P/list_UI/火");
+        Assert.EndsWith("/Huo.mp4", p.url);
 
         // The mini-game's player: yx.mp4, the game's action once shown, PlayVideoGame hides it at its end.
         var go = new GameObject("GameVideo");
