@@ -120,7 +120,7 @@ public class MoviePlayerManager : MonoBehaviour
             player.frame = 0;
 
             player.Play();
-            StartCoroutine(ShowPlayer(0));
+            StartCoroutine("ShowPlayer", 0);
         }
         else
         {
@@ -136,7 +136,7 @@ public class MoviePlayerManager : MonoBehaviour
             gameObject.SetActive(true);
 
             //每次播放视频时都会关闭协程(如果以前的协程存在)
-            StopCoroutine(ShowPlayer(1));
+            StopCoroutine("ShowPlayer");
 
             //保存播放的视频的Url
             oldVideoPath = VideoPath;
@@ -156,7 +156,7 @@ public class MoviePlayerManager : MonoBehaviour
             //开始播放视频
             player.Play();
 
-            StartCoroutine(ShowPlayer(1));
+            StartCoroutine("ShowPlayer", 1);
         }
     }
 
