@@ -189,7 +189,7 @@ public class MoviePlayerManager : MonoBehaviour
 
     IEnumerator ShowPlayer(int num)
     {
-        while (player.frame == 0)
+        while (player.frame <= 0)
         {
             yield return 0;
         }

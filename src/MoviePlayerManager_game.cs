@@ -85,7 +85,7 @@ public class MoviePlayerManager_game : MonoBehaviour
 
     public void PlayVideoByVideoPath(System.Action action)
     {
-        StopCoroutine(ShowPlayer(action));
+        StopCoroutine("ShowPlayer");
 
         IsVideo = true;
         PlaySlider.gameObject.SetActive(false);
@@ -96,13 +96,13 @@ public class MoviePlayerManager_game : MonoBehaviour
         player.audioOutputMode = VideoAudioOutputMode.AudioSource;
         player.SetTargetAudioSource(0, audioSource);
         player.Play();
-        StartCoroutine(ShowPlayer(action));
+        StartCoroutine("ShowPlayer", action);
 
     }
 
     IEnumerator ShowPlayer(System.Action a)
     {
-        while (player.frame == 0)
+        while (player.frame <= 0)
         {
             yield return 0;
         }
@@ -160,8 +160,8 @@ public class MoviePlayerManager_game : MonoBehaviour
     {
         VolumeSlider.gameObject.SetActive(false);
         PlaySlider.gameObject.SetActive(false);
-        StopAllCoroutines();
-        StartCoroutine(HideLightSliderEnumerator());
+        StopCoroutine("HideLightSliderEnumerator");
+        StartCoroutine("HideLightSliderEnumerator");
     }
     private IEnumerator HideLightSliderEnumerator()
     {
@@ -196,8 +196,8 @@ public class MoviePlayerManager_game : MonoBehaviour
     {
         LightnessSlider.gameObject.SetActive(false);
         PlaySlider.gameObject.SetActive(false);
-        StopAllCoroutines();
-        StartCoroutine(HideVolumeSliderEnumerator());
+        StopCoroutine("HideVolumeSliderEnumerator");
+        StartCoroutine("HideVolumeSliderEnumerator");
     }
     private IEnumerator HideVolumeSliderEnumerator()
     {
@@ -228,8 +228,8 @@ public class MoviePlayerManager_game : MonoBehaviour
     {
         LightnessSlider.gameObject.SetActive(false);
         VolumeSlider.gameObject.SetActive(false);
-        StopAllCoroutines();
-        StartCoroutine(HidePlaySliderEnumerator());
+        StopCoroutine("HidePlaySliderEnumerator");
+        StartCoroutine("HidePlaySliderEnumerator");
     }
     private IEnumerator HidePlaySliderEnumerator()
     {
@@ -255,7 +255,7 @@ public class MoviePlayerManager_game : MonoBehaviour
         PlaySlider.onValueChanged.AddListener(PlayToFrame);
         LightnessSlider.gameObject.SetActive(false);
         VolumeSlider.gameObject.SetActive(false);
-        StopAllCoroutines();
+        StopCoroutine("HidePlaySliderEnumerator");
     }
     public void PlaySliderDragging(BaseEventData ed)
     {
