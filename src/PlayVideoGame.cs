@@ -33,7 +33,7 @@ public class PlayVideoGame : MonoBehaviour
         if (player.frame != 0)
         {
 
-            if (player.frame == (long)player.frameCount)
+            if (player.frame == (long)player.frameCount - 1)
             {
                 player.Stop();
                 this.gameObject.SetActive(false);

@@ -86,7 +86,7 @@ public class RenZi : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (mpm.player.frameCount != 0 && mpm.player.frame == (long)mpm.player.frameCount)
+        if (mpm.player.frameCount != 0 && mpm.player.frame == (long)mpm.player.frameCount - 1)
         {
             if (names.Count == videoS.Length)
             {

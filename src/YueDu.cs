@@ -41,7 +41,7 @@ public class YueDu : MonoBehaviour
 
         if (m || k)
         {
-            if (mpm.player.frame == (long)mpm.player.frameCount && mpm.player.frame != 0)
+            if (mpm.player.frame == (long)mpm.player.frameCount - 1 && mpm.player.frame != 0)
             {
                 Debug.Log("播放结束" + mpm.player.frameCount);
                 m = false;
@@ -51,7 +51,7 @@ public class YueDu : MonoBehaviour
             }
         }
 
-        if (mpm.player.frame == (long)mpm.player.frameCount && mpm.player.frame != 0)
+        if (mpm.player.frame == (long)mpm.player.frameCount - 1 && mpm.player.frame != 0)
         {
             BackToLast();
         }

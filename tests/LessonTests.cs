@@ -68,7 +68,7 @@ public class LessonTests
         {
             Click(RZ + "List_P/list_UI/" + zi);
             Assert.EndsWith("/RenZi/" + py + ".mp4", player.url);
-            Assert.True(App.Until(() => !player.isPlaying));
+            Assert.True(App.Until(() => !player.isPlaying || player.url.EndsWith("/rz.mp4"))); // the last one's last frame starts rz.mp4
         }
         Assert.True(App.Until(() => player.url.EndsWith("/rz.mp4") && player.isPlaying));
 

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's renderer, audio and video devices (not Unity's code): plain
 // objects that keep their values. Nothing is drawn or heard; an AudioSource plays for its clip's
-// length, a VideoPlayer advances frames while playing until its frameCount.
+// length, a VideoPlayer advances frames while playing until its last (frameCount - 1).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -190,7 +190,7 @@ namespace UnityEngine.Video
 
     public class VideoClip : Object { public ulong frameCount = 90; }
 
-    /// <summary>Plays a clip or a URL: the frame advances while playing until frameCount. A file's
+    /// <summary>Plays a clip or a URL: the frame advances while playing to the last, frameCount - 1. A file's
     /// frame count is the number it holds as text (the placeholders), else 90.</summary>
     public class VideoPlayer : Behaviour
     {
@@ -235,7 +235,7 @@ namespace UnityEngine.Video
             if (!isPlaying) return;
             frame += Math.Max(1, (long)Math.Round(Time.deltaTime * 30 * playbackSpeed));
             if ((ulong)frame < frameCount) return;
-            frame = (long)frameCount;
+            frame = (long)frameCount - 1;
             if (isLooping) frame = 0; else isPlaying = false;
             loopPointReached?.Invoke(this);
         }
