@@ -235,6 +235,8 @@ public class LessonTests
         Click(M + "B9");
         Assert.False(lua);
         Assert.Contains("model ondestroy", logs);
+        Open(1); // a new scene's model registers in the destroyed one's place
+        Assert.Same(App.Find(M.TrimEnd('/')).GetComponent<LuaBehaviour>(), Manage.ManageLuaBehaviour.dic["model"]);
     }
 
     [Fact]

@@ -279,6 +279,13 @@ namespace LuaTest
 			{
 				this.scriptEnv.Dispose();
 			}
+			// A registered instance leaves the dictionary, so the next one with its name registers.
+			LuaBehaviour registered;
+			bool flag3 = this.LuaBehaviourName != "" && Manage.ManageLuaBehaviour.dic.TryGetValue(this.LuaBehaviourName, out registered) && registered == this;
+			if (flag3)
+			{
+				Manage.ManageLuaBehaviour.dic.Remove(this.LuaBehaviourName);
+			}
 		}
 	}
 }
