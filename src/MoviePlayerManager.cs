@@ -120,7 +120,7 @@ public class MoviePlayerManager : MonoBehaviour
             player.frame = 0;
 
             player.Play();
-            StartCoroutine(ShowPlayer(0));
+            StartCoroutine("ShowPlayer", 0);
         }
         else
         {
@@ -136,7 +136,7 @@ public class MoviePlayerManager : MonoBehaviour
             gameObject.SetActive(true);
 
             //每次播放视频时都会关闭协程(如果以前的协程存在)
-            StopCoroutine(ShowPlayer(1));
+            StopCoroutine("ShowPlayer");
 
             //保存播放的视频的Url
             oldVideoPath = VideoPath;
@@ -156,7 +156,7 @@ public class MoviePlayerManager : MonoBehaviour
             //开始播放视频
             player.Play();
 
-            StartCoroutine(ShowPlayer(1));
+            StartCoroutine("ShowPlayer", 1);
         }
     }
 
@@ -189,7 +189,7 @@ public class MoviePlayerManager : MonoBehaviour
 
     IEnumerator ShowPlayer(int num)
     {
-        while (player.frame == 0)
+        while (player.frame <= 0)
         {
             yield return 0;
         }
@@ -250,8 +250,8 @@ public class MoviePlayerManager : MonoBehaviour
     {
         VolumeSlider.gameObject.SetActive(false);
         PlaySlider.gameObject.SetActive(false);
-        StopAllCoroutines();
-        StartCoroutine(HideLightSliderEnumerator());
+        StopCoroutine("HideLightSliderEnumerator");
+        StartCoroutine("HideLightSliderEnumerator");
     }
     IEnumerator HideLightSliderEnumerator()
     {
@@ -286,8 +286,8 @@ public class MoviePlayerManager : MonoBehaviour
     {
         LightnessSlider.gameObject.SetActive(false);
         PlaySlider.gameObject.SetActive(false);
-        StopAllCoroutines();
-        StartCoroutine(HideVolumeSliderEnumerator());
+        StopCoroutine("HideVolumeSliderEnumerator");
+        StartCoroutine("HideVolumeSliderEnumerator");
     }
 
     IEnumerator HideVolumeSliderEnumerator()
@@ -317,8 +317,8 @@ public class MoviePlayerManager : MonoBehaviour
     {
         LightnessSlider.gameObject.SetActive(false);
         VolumeSlider.gameObject.SetActive(false);
-        StopAllCoroutines();
-        StartCoroutine(HidePlaySliderEnumerator());
+        StopCoroutine("HidePlaySliderEnumerator");
+        StartCoroutine("HidePlaySliderEnumerator");
     }
 
     IEnumerator HidePlaySliderEnumerator()
@@ -340,7 +340,7 @@ public class MoviePlayerManager : MonoBehaviour
         PlaySlider.onValueChanged.AddListener(PlayToFrame);
         LightnessSlider.gameObject.SetActive(false);
         VolumeSlider.gameObject.SetActive(false);
-        StopAllCoroutines();
+        StopCoroutine("HidePlaySliderEnumerator");
     }
     public void PlaySliderDragging(BaseEventData ed)
     {
@@ -358,6 +358,7 @@ public class MoviePlayerManager : MonoBehaviour
     {
 
         player.Stop();
+        isClick = true;
         gameObject.SetActive(false);
     }
 }

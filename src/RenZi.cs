@@ -47,8 +47,8 @@ public class RenZi : MonoBehaviour
         bgm.Stop();
 
         isFirst = false;
-        ziS = null;
-        videoS = null;
+        ziS = new string[0];
+        videoS = new string[0];
 
         next_UI.GetComponent<Image>().sprite = Resources.Load<Sprite>("right");
         mute.GetComponent<Image>().sprite = Resources.Load<Sprite>("sound");
@@ -86,7 +86,7 @@ public class RenZi : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (mpm.player.frameCount != 0 && mpm.player.frame == (long)mpm.player.frameCount)
+        if (mpm.player.frameCount != 0 && mpm.player.frame == (long)mpm.player.frameCount - 1)
         {
             if (names.Count == videoS.Length)
             {

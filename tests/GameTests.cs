@@ -96,6 +96,18 @@ public class GameTests
         Assert.Equal(new[] { 0, 1, 2 }, models.OrderBy(i => i));
         Assert.DoesNotContain(Enumerable.Range(0, 3), i => On("Slot" + i + "/Model"));
         Assert.Equal("ToLook2", (string)g.player.CurrentState);
+
+        // A first round shorter than the slots, and no colours: the spare slot stays hidden, the game ends.
+        g = Open("GameManage_multiple", Five);
+        g.num = new[] { 2, 3 };
+        g.YanSe = new Material[0][];
+        while (Until(() => End.activeSelf || Ready() && !string.IsNullOrEmpty(Right)) && !End.activeSelf)
+        {
+            Assert.DoesNotContain(Shown(), s => s.slot >= g.num[g._currentStep]);
+            string right = Right;
+            Tap(s => s.zi == right);
+        }
+        Assert.True(End.activeSelf);
     }
 
     [Fact]
@@ -148,9 +160,11 @@ public class GameTests
     public void LaCheHidesEachFoundCharactersFlagAndPullsTheCart()
     {
         var g = Open("GameManage_LaChe", Five);
-        bool paused = false;
-        PlayAll(Five, () => paused |= g.player.speed == 0);
-        Assert.True(paused);
+        var chars = (List<Character_LaChe>)g.allCharacters;
+        chars.ForEach(c => c.flag = new[] { c.flag[0], UnityEngine.Object.Instantiate(c.flag[0], c.flag[0].transform.parent) });
+        bool paused = false, split = false;
+        PlayAll(Five, () => { paused |= g.player.speed == 0; split |= chars.Any(c => c.flag[0].activeSelf != c.flag[1].activeSelf); });
+        Assert.True(paused && !split);
         Assert.DoesNotContain(Enumerable.Range(0, 3), i => On("Slot" + i + "/flag"));
         Assert.Subset(Heard, new HashSet<string> { "ye", "浇水", "caomei" });
         Assert.Equal(("ToLook2", false), ((string)g.player.CurrentState, On("flag_end")));

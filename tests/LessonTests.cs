@@ -68,7 +68,7 @@ public class LessonTests
         {
             Click(RZ + "List_P/list_UI/" + zi);
             Assert.EndsWith("/RenZi/" + py + ".mp4", player.url);
-            Assert.True(App.Until(() => !player.isPlaying));
+            Assert.True(App.Until(() => !player.isPlaying || player.url.EndsWith("/rz.mp4"))); // the last one's last frame starts rz.mp4
         }
         Assert.True(App.Until(() => player.url.EndsWith("/rz.mp4") && player.isPlaying));
 
@@ -106,6 +106,14 @@ public class LessonTests
         File.Delete(Jie + "趣味阅读/第二册/一二三/RenZi/Er.mp4");
         Click(RZ + "List_P/list_UI/二");
         Assert.Equal("文件丢失，请重新进入", App.AlertText);
+        var thrown = new List<string>();
+        Application.logMessageReceived += (m, _, t) => { if (t == LogType.Exception) thrown.Add(m); };
+        var panel = App.Find(Main + "StudyContent/认字");
+        panel.SetActive(false);
+        File.Delete(Jie + "趣味阅读/第二册/一二三/RenZi/ZiData.txt");
+        panel.SetActive(true);
+        Assert.Equal("", Page());
+        Assert.Empty(thrown);
     }
 
     [Fact]
@@ -169,6 +177,17 @@ public class LessonTests
         Assert.True(p.isPlaying);
         Click(V + "Close");
         Assert.False(p.isPlaying || m.gameObject.activeSelf);
+        // A new character plays after a brightness swipe or a close in the last one's first half second.
+        Click(RZ + "List_P/list_UI/月");
+        App.Do("wait 0.2");
+        App.Do("drag " + V + "MovieScreen/Left 0 -20");
+        App.Do("wait 1");
+        Click(RZ + "List_P/list_UI/水");
+        Assert.EndsWith("/Shui.mp4", p.url);
+        Click(V + "Close");
+        App.Do("wait 1");
+        Click(RZ + "List_P/list_UI/火");
+        Assert.EndsWith("/Huo.mp4", p.url);
 
         // The mini-game's player: yx.mp4, the game's action once shown, PlayVideoGame hides it at its end.
         var go = new GameObject("GameVideo");
@@ -216,6 +235,8 @@ public class LessonTests
         Click(M + "B9");
         Assert.False(lua);
         Assert.Contains("model ondestroy", logs);
+        Open(1); // a new scene's model registers in the destroyed one's place
+        Assert.Same(App.Find(M.TrimEnd('/')).GetComponent<LuaBehaviour>(), Manage.ManageLuaBehaviour.dic["model"]);
     }
 
     [Fact]
