@@ -73,13 +73,13 @@ public class YouXi : MonoBehaviour
 
         SceneManager.UnloadSceneAsync("scene");
 
-        if (Directory.Exists(Config.GetLocationResourceJie + path.Replace("|", "/") + "/YouXi"))
-        {
-            Directory.CreateDirectory(Config.GetLocationResourceJie + path.Replace("|", "/") + "/YouXi").Delete(true);
-        }
         if (ab != null)
         {
             ab.Unload(true);
+        }
+        if (Directory.Exists(Config.GetLocationResourceJie + path.Replace("|", "/") + "/YouXi"))
+        {
+            Directory.CreateDirectory(Config.GetLocationResourceJie + path.Replace("|", "/") + "/YouXi").Delete(true);
         }
         
         UI_bookcity.SetActive(true);
