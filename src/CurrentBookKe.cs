@@ -78,6 +78,7 @@ public class CurrentBookKe : MonoBehaviour
     /// </summary>
     public void InstantiateObj()
     {
+        UI_Back.onClick.RemoveAllListeners();
         UI_Back.onClick.AddListener(() =>
         {
             strs = "";
