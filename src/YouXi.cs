@@ -42,7 +42,7 @@ public class YouXi : MonoBehaviour
     void Update()
     {
 
-        if (Input.GetKeyDown(KeyCode.Space))
+        if (Input.GetKeyDown(KeyCode.Space) && ab != null)
         {
             ab.Unload(true);
         }
