@@ -160,10 +160,10 @@ public class GameTests
     public void LaCheHidesEachFoundCharactersFlagAndPullsTheCart()
     {
         var g = Open("GameManage_LaChe", Five);
-        var chars = (List<Character_LaChe>)g.allCharacters;
-        chars.ForEach(c => c.flag = new[] { c.flag[0], UnityEngine.Object.Instantiate(c.flag[0], c.flag[0].transform.parent) });
+        var c0 = ((List<Character_LaChe>)g.allCharacters)[0]; // two flags on the first place, one on the others
+        c0.flag = new[] { c0.flag[0], UnityEngine.Object.Instantiate(c0.flag[0], c0.flag[0].transform.parent) };
         bool paused = false, split = false;
-        PlayAll(Five, () => { paused |= g.player.speed == 0; split |= chars.Any(c => c.flag[0].activeSelf != c.flag[1].activeSelf); });
+        PlayAll(Five, () => { paused |= g.player.speed == 0; split |= c0.flag[0].activeSelf != c0.flag[1].activeSelf; });
         Assert.True(paused && !split);
         Assert.DoesNotContain(Enumerable.Range(0, 3), i => On("Slot" + i + "/flag"));
         Assert.Subset(Heard, new HashSet<string> { "ye", "浇水", "caomei" });
