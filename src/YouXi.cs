@@ -42,7 +42,7 @@ public class YouXi : MonoBehaviour
     void Update()
     {
 
-        if (Input.GetKeyDown(KeyCode.Space))
+        if (Input.GetKeyDown(KeyCode.Space) && ab != null)
         {
             ab.Unload(true);
         }
@@ -73,13 +73,13 @@ public class YouXi : MonoBehaviour
 
         SceneManager.UnloadSceneAsync("scene");
 
-        if (Directory.Exists(Config.GetLocationResourceJie + path.Replace("|", "/") + "/YouXi"))
-        {
-            Directory.CreateDirectory(Config.GetLocationResourceJie + path.Replace("|", "/") + "/YouXi").Delete(true);
-        }
         if (ab != null)
         {
             ab.Unload(true);
+        }
+        if (Directory.Exists(Config.GetLocationResourceJie + path.Replace("|", "/") + "/YouXi"))
+        {
+            Directory.CreateDirectory(Config.GetLocationResourceJie + path.Replace("|", "/") + "/YouXi").Delete(true);
         }
         
         UI_bookcity.SetActive(true);
