@@ -71,8 +71,7 @@ namespace LuaTest
 		{
 			// With no script assigned the component stays inert: no environment, no registration,
 			// and every callback finds null delegates.
-			bool flag = this.luaScript == null;
-			if (!flag)
+			if (this.luaScript != null)
 			{
 				this.scriptEnv = LuaObject.luaEnv.NewTable();
 				LuaTable luaTable = LuaObject.luaEnv.NewTable();
@@ -114,57 +113,37 @@ namespace LuaTest
 				this.scriptEnv.Get<string, Action>("luaOnClick9", out this.OnClick9);
 				// The first instance with a given name is registered; an empty name or a duplicate
 				// is not.
-				bool flag3 = this.LuaBehaviourName != "" && !Manage.ManageLuaBehaviour.dic.ContainsKey(this.LuaBehaviourName);
-				if (flag3)
+				if (this.LuaBehaviourName != "" && !Manage.ManageLuaBehaviour.dic.ContainsKey(this.LuaBehaviourName))
 				{
 					Manage.ManageLuaBehaviour.dic.Add(this.LuaBehaviourName, this);
 				}
 				// Called last, so the script's awake runs with every function bound and this
 				// instance already registered.
-				Action action = this.luaAwake;
-				if (action != null)
-				{
-					action();
-				}
+				this.luaAwake?.Invoke();
 			}
 		}
 
 		private void OnEnable()
 		{
-			bool flag = this.luaScript == null;
-			if (!flag)
+			if (this.luaScript != null)
 			{
-				Action action = this.luaOnEnable;
-				if (action != null)
-				{
-					action();
-				}
+				this.luaOnEnable?.Invoke();
 			}
 		}
 
 		private void OnDisable()
 		{
-			bool flag = this.luaScript == null;
-			if (!flag)
+			if (this.luaScript != null)
 			{
-				Action action = this.luaOnDisable;
-				if (action != null)
-				{
-					action();
-				}
+				this.luaOnDisable?.Invoke();
 			}
 		}
 
 		private void Start()
 		{
-			bool flag = this.luaScript == null;
-			if (!flag)
+			if (this.luaScript != null)
 			{
-				Action action = this.luaStart;
-				if (action != null)
-				{
-					action();
-				}
+				this.luaStart?.Invoke();
 			}
 		}
 
@@ -174,91 +153,54 @@ namespace LuaTest
 		/// </summary>
 		public void StartOnClick1()
 		{
-			Action onClick = this.OnClick1;
-			if (onClick != null)
-			{
-				onClick();
-			}
+			this.OnClick1?.Invoke();
 		}
 
 		public void StartOnClick2()
 		{
-			Action onClick = this.OnClick2;
-			if (onClick != null)
-			{
-				onClick();
-			}
+			this.OnClick2?.Invoke();
 		}
 
 		public void StartOnClick3()
 		{
-			Action onClick = this.OnClick3;
-			if (onClick != null)
-			{
-				onClick();
-			}
+			this.OnClick3?.Invoke();
 		}
 
 		public void StartOnClick4()
 		{
-			Action onClick = this.OnClick4;
-			if (onClick != null)
-			{
-				onClick();
-			}
+			this.OnClick4?.Invoke();
 		}
 
 		public void StartOnClick5()
 		{
-			Action onClick = this.OnClick5;
-			if (onClick != null)
-			{
-				onClick();
-			}
+			this.OnClick5?.Invoke();
 		}
 
 		public void StartOnClick6()
 		{
-			Action onClick = this.OnClick6;
-			if (onClick != null)
-			{
-				onClick();
-			}
+			this.OnClick6?.Invoke();
 		}
 
 		public void StartOnClick7()
 		{
-			Action onClick = this.OnClick7;
-			if (onClick != null)
-			{
-				onClick();
-			}
+			this.OnClick7?.Invoke();
 		}
 
 		public void StartOnClick8()
 		{
-			Action onClick = this.OnClick8;
-			if (onClick != null)
-			{
-				onClick();
-			}
+			this.OnClick8?.Invoke();
 		}
 
 		public void StartOnClick9()
 		{
-			Action onClick = this.OnClick9;
-			if (onClick != null)
-			{
-				onClick();
-			}
+			this.OnClick9?.Invoke();
 		}
 
 		private void Update()
 		{
 			// With the last tick at 3.5 and time at 4.6, 1.1 > 1, so it ticks and stores 4.6; the
 			// next tick needs time past 5.6.
-			bool flag = Time.time - LuaBehaviour.lastGCTime > 1f;
-			if (flag)
+			if (Time.time - LuaBehaviour.lastGCTime > LuaBehaviour.GCInterval)
 			{
 				LuaObject.luaEnv.Tick();
 				LuaBehaviour.lastGCTime = Time.time;
@@ -269,20 +211,14 @@ namespace LuaTest
 		{
 			// Invoked before the environment is disposed so ondestroy can still reach its
 			// variables.
-			Action action = this.luaOnDestroy;
-			if (action != null)
-			{
-				action();
-			}
-			bool flag2 = this.scriptEnv != null;
-			if (flag2)
+			this.luaOnDestroy?.Invoke();
+			if (this.scriptEnv != null)
 			{
 				this.scriptEnv.Dispose();
 			}
 			// A registered instance leaves the dictionary, so the next one with its name registers.
 			LuaBehaviour registered;
-			bool flag3 = this.LuaBehaviourName != "" && Manage.ManageLuaBehaviour.dic.TryGetValue(this.LuaBehaviourName, out registered) && registered == this;
-			if (flag3)
+			if (this.LuaBehaviourName != "" && Manage.ManageLuaBehaviour.dic.TryGetValue(this.LuaBehaviourName, out registered) && registered == this)
 			{
 				Manage.ManageLuaBehaviour.dic.Remove(this.LuaBehaviourName);
 			}
