@@ -370,13 +370,13 @@ public class GameManage : SerializedMonoBehaviour
     /// </summary>
     internal void DoRightCheck(Character flag)
     {
-        int num = 0;
+        int nums = 0;
         for (int i = 0; i < _currentStep; i++)
         {
-            num += this.num[i];
+            nums += num[i];
         }
         int _index = allCharacters.FindIndex(e => e == flag);
-        player.SetInteger("SetAnim", _index + 1 + num);
+        player.SetInteger("SetAnim", _index + 1 + nums);
         rightCharacter = flag;
         UpdateRightChar();
     }

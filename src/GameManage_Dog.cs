@@ -303,41 +303,41 @@ public class GameManage_Dog : SerializedMonoBehaviour
 
     void init()
     {
-        int r = 0;
+        int first = 0;
         for (int i = 0; i < _currentStep; i++)
         {
-            r += num[i];
+            first += num[i];
         }
         //生成一个存储数组
-        int[] t = new int[num[_currentStep]];
+        int[] original = new int[num[_currentStep]];
         //数组
-        for (int i = 0; i < t.Length; i++)
+        for (int i = 0; i < original.Length; i++)
         {
-            t[i] = i;
+            original[i] = i;
         }
         //数组
-        int[] nn = new int[num[_currentStep]];
+        int[] result = new int[num[_currentStep]];
         int c = 0;
-        int r1 = 0;
+        int pick = 0;
 
         int n = 0;
         while (n < num[_currentStep])
         {
             int temp = num[_currentStep] - n;
-            r1 = UnityEngine.Random.Range(0, temp);
-            nn[n++] = t[r1];
+            pick = UnityEngine.Random.Range(0, temp);
+            result[n++] = original[pick];
             ++c;
-            t[r1] = t[temp - 1];
+            original[pick] = original[temp - 1];
         }
         for (int j = 0; j < num[_currentStep]; j++)
         {
-            print("随机后" + nn[j]);
+            print("随机后" + result[j]);
         }
         //完成随机计算
 
         for (int k = 0; k < num[_currentStep]; k++)
         {
-            allCharacters[k].Init(repareChar[nn[k]], CharacterDatas[nn[k] + r].NormalSpritePath);
+            allCharacters[k].Init(repareChar[result[k]], CharacterDatas[result[k] + first].NormalSpritePath);
             allCharacters[k].gameObject.SetActive(true);
         }
     }
@@ -357,7 +357,7 @@ public class GameManage_Dog : SerializedMonoBehaviour
         Texture2D texture = new Texture2D(width, height);
         texture.LoadImage(bytes);
 
-        return (Texture2D)texture;
+        return texture;
     }
     private void Update()
     {

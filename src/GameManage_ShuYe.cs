@@ -274,9 +274,9 @@ public class GameManage_ShuYe : SerializedMonoBehaviour
             sum += num[i];
         }
 
-        int count = allCharacters.FindIndex(e => e == flag);
+        int index = allCharacters.FindIndex(e => e == flag);
 
-        player.SetInteger("SetAnim", count + 1 + sum);
+        player.SetInteger("SetAnim", index + 1 + sum);
             rightCharacter = flag;
             UpdateRightChar();
     }
@@ -304,14 +304,14 @@ public class GameManage_ShuYe : SerializedMonoBehaviour
             sum += num[i];
         }
 
-        int[] a = new int[num[_currentStep]];
+        int[] original = new int[num[_currentStep]];
 
-        for (int i = 0; i < a.Length; i++)
+        for (int i = 0; i < original.Length; i++)
         {
-            a[i] = i;
+            original[i] = i;
         }
 
-        int[] oriarray = new int[num[_currentStep]];
+        int[] result = new int[num[_currentStep]];
         int r = 0, n = 0;
         int j = 0;
 
@@ -319,19 +319,19 @@ public class GameManage_ShuYe : SerializedMonoBehaviour
         {
             int k = num[_currentStep] - n;
             r = UnityEngine.Random.Range(0, k);
-            oriarray[j++] = a[r];
+            result[j++] = original[r];
             n++;
-            a[r] = a[k - 1];
+            original[r] = original[k - 1];
         }
 
         for (int i = 0; i < num[_currentStep]; i++)
         {
-            print("随机后" + oriarray[i]);
+            print("随机后" + result[i]);
         }
 
         for (int i = 0; i < num[_currentStep]; i++)
         {
-            allCharacters[i].Init(repareChar[oriarray[i]], CharacterDatas[oriarray[i] + sum].NormalSpritePath);
+            allCharacters[i].Init(repareChar[result[i]], CharacterDatas[result[i] + sum].NormalSpritePath);
             allCharacters[i].gameObject.SetActive(true);
         }
     }

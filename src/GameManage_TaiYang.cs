@@ -297,7 +297,7 @@ public class GameManage_TaiYang : SerializedMonoBehaviour
         {
             original[j] = j;
         }
-        int[] flag = new int[num[_currentStep]];
+        int[] result = new int[num[_currentStep]];
         int r;
         int index = 0;
         int cnt = 0;
@@ -305,18 +305,18 @@ public class GameManage_TaiYang : SerializedMonoBehaviour
         {
             int n = num[_currentStep] - cnt;
             r = UnityEngine.Random.Range(0, n);
-            flag[index++] = original[r];
+            result[index++] = original[r];
             cnt++;
             original[r] = original[n - 1];
         }
         for (int i = 0; i < num[_currentStep]; i++)
         {
-            print("随机后" + flag[i]);
+            print("随机后" + result[i]);
         }
 
         for (int i = 0; i < num[_currentStep]; i++)
         {
-            allCharacters[i+k].Init(repareChar[flag[i]], CharacterDatas[flag[i] + sum].NormalSpritePath);
+            allCharacters[i+k].Init(repareChar[result[i]], CharacterDatas[result[i] + sum].NormalSpritePath);
             allCharacters[i+k].gameObject.SetActive(true);
         }
     }

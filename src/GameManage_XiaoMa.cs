@@ -295,7 +295,7 @@ public class GameManage_XiaoMa : SerializedMonoBehaviour
         {
             original[j] = j;
         }
-        int[] flag = new int[num[_currentStep]];
+        int[] result = new int[num[_currentStep]];
         int r;
         int index = 0;
         int cnt = 0;
@@ -303,18 +303,18 @@ public class GameManage_XiaoMa : SerializedMonoBehaviour
         {
             int n = num[_currentStep] - cnt;
             r = UnityEngine.Random.Range(0,n);
-            flag[index++] = original[r];
+            result[index++] = original[r];
             cnt++;
             original[r] = original[n - 1];
         }
         for (int i = 0; i < num[_currentStep]; i++)
         {
-            print("随机后" + flag[i]);
+            print("随机后" + result[i]);
         }
 
         for (int i = 0; i < num[_currentStep]; i++)
         {
-            allCharacters[i].Init(repareChar[flag[i]], CharacterDatas[flag[i] + sum].NormalSpritePath);
+            allCharacters[i].Init(repareChar[result[i]], CharacterDatas[result[i] + sum].NormalSpritePath);
             allCharacters[i].gameObject.SetActive(true);
         }
     }

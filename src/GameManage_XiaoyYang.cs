@@ -46,12 +46,12 @@ public class GameManage_XiaoyYang : SerializedMonoBehaviour
                     }
                 });
 
-                int num1 = 0;
+                int sum = 0;
                 for (int i = 0; i < _currentStep; i++)
                 {
-                    num1 += num[i];
+                    sum += num[i];
                 }
-                repareChar = Characters.GetRange(num1, num[_currentStep]);
+                repareChar = Characters.GetRange(sum, num[_currentStep]);
                 if (_currentStep > 0)
                 {
                     Character_XiaoYang.IsPlay = true;
@@ -325,14 +325,14 @@ public class GameManage_XiaoyYang : SerializedMonoBehaviour
     }
     internal void DoRightCheck(Character_XiaoYang flag)
     {
-        int num1 = 0;
+        int sum = 0;
         for (int i = 0; i < _currentStep; i++)
         {
-            num1 += num[i];
+            sum += num[i];
         }
 
         int index = allCharacters.FindIndex(e => e == flag);
-        player.SetInteger("SetAnim", index + 1 + num1);
+        player.SetInteger("SetAnim", index + 1 + sum);
         rightCharacter = flag;
 
         UpdateRightChar();
@@ -362,11 +362,11 @@ public class GameManage_XiaoyYang : SerializedMonoBehaviour
             spray[j].SetActive(false);
         }
 
-        int num1 = 0;
+        int sum = 0;
 
         for (int i = 0; i < _currentStep; i++)
         {
-            num1 += num[i];
+            sum += num[i];
         }
 
         int[] original = new int[num[_currentStep]];
@@ -376,16 +376,16 @@ public class GameManage_XiaoyYang : SerializedMonoBehaviour
         }
 
         int[] result = new int[num[_currentStep]];
-        int num2 = 0;
+        int pick = 0;
         int length = 0, index = 0;
         while (length < num[_currentStep])
         {
             int range = num[_currentStep] - length;
 
-            num2 = Random.Range(0, range);
-            result[index++] = original[num2];
+            pick = Random.Range(0, range);
+            result[index++] = original[pick];
             length++;
-            original[num2] = original[range - 1];
+            original[pick] = original[range - 1];
         }
 
         for (int i = 0; i < num[_currentStep]; i++)
@@ -395,7 +395,7 @@ public class GameManage_XiaoyYang : SerializedMonoBehaviour
 
         for (int i = 0; i < num[_currentStep]; i++)
         {
-            allCharacters[i].Init(repareChar[result[i]], CharacterDatas[result[i] + num1].NormalSpritePath, _currentStep);
+            allCharacters[i].Init(repareChar[result[i]], CharacterDatas[result[i] + sum].NormalSpritePath, _currentStep);
             allCharacters[i].gameObject.SetActive(true);
         }
     }
@@ -404,12 +404,12 @@ public class GameManage_XiaoyYang : SerializedMonoBehaviour
     {
         FileStream fileStream = new FileStream(filePath, FileMode.Open);
         fileStream.Seek(0, SeekOrigin.Begin);
-        byte[] array = new byte[fileStream.Length];
-        fileStream.Read(array, 0, (int)fileStream.Length);
+        byte[] bytes = new byte[fileStream.Length];
+        fileStream.Read(bytes, 0, (int)fileStream.Length);
         fileStream.Flush();
         fileStream.Close();
         Texture2D texture2D = new Texture2D(width, height);
-        texture2D.LoadImage(array);
+        texture2D.LoadImage(bytes);
         return texture2D;
     }
 

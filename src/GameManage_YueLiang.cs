@@ -122,9 +122,7 @@ public class GameManage_YueLiang: SerializedMonoBehaviour
         player.SetInteger("SetAnim", 0);
         Character_YueLiang.IsPlay = false;
 
-        var flag = allCharacters.Find((e) => { return e.gameObject.activeSelf; });
-
-        if (flag == null)
+        if (allCharacters.Find((e) => { return e.gameObject.activeSelf; }) == null)
         {
             CurrentStep += 1;
         }
@@ -219,14 +217,14 @@ public class GameManage_YueLiang: SerializedMonoBehaviour
             if (_currentStep < num.Length)
             {
                 
-                int b = 0;
+                int sum = 0;
 
                 for (int i = 0; i < _currentStep; i++)
                 {
-                    b += num[i];
+                    sum += num[i];
                 }
 
-                repareChar = Characters.GetRange(b, num[_currentStep]);
+                repareChar = Characters.GetRange(sum, num[_currentStep]);
 
                 if (_currentStep > 0)
                 {
@@ -299,16 +297,16 @@ public class GameManage_YueLiang: SerializedMonoBehaviour
 
     internal void DoRightCheck(Character_YueLiang flag)
     {
-        int b = 0;
+        int sum = 0;
 
         for (int i = 0; i < _currentStep; i++)
         {
-            b += num[i];
+            sum += num[i];
         }
 
-        var a = allCharacters.FindIndex((e) => { return e == flag; });                
+        var index = allCharacters.FindIndex((e) => { return e == flag; });                
 
-        player.SetInteger("SetAnim", a + 1 + b);
+        player.SetInteger("SetAnim", index + 1 + sum);
 
         rightCharacter = flag;
 
@@ -333,11 +331,11 @@ public class GameManage_YueLiang: SerializedMonoBehaviour
 
     private void init()
     {
-        int d = 0;
+        int sum = 0;
 
         for (int i = 0; i < _currentStep; i++)
         {
-            d += num[i];
+            sum += num[i];
         }
 
         int[] array = new int[num[_currentStep]];//声明容器数量
@@ -365,7 +363,7 @@ public class GameManage_YueLiang: SerializedMonoBehaviour
 
         for (int i = 0; i < num[_currentStep]; i++)
         {
-            allCharacters[i].Init(repareChar[temp[i]], CharacterDatas[temp[i] + d].NormalSpritePath);
+            allCharacters[i].Init(repareChar[temp[i]], CharacterDatas[temp[i] + sum].NormalSpritePath);
 
             allCharacters[i].gameObject.SetActive(true);
         }

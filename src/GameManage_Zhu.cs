@@ -128,9 +128,7 @@ public class GameManage_Zhu: SerializedMonoBehaviour
         player.SetInteger("SetAnim", 0);
         Character_Zhu.IsPlay = false;
 
-        var flag = allCharacters.Find((e) => { return e.gameObject.activeSelf; });
-
-        if (flag == null)
+        if (allCharacters.Find((e) => { return e.gameObject.activeSelf; }) == null)
         {
             CurrentStep += 1;
         }
@@ -236,14 +234,14 @@ public class GameManage_Zhu: SerializedMonoBehaviour
                     
                 });
 
-                int b = 0;
+                int sum = 0;
 
                 for (int i = 0; i < _currentStep; i++)
                 {
-                    b += num[i];
+                    sum += num[i];
                 }
 
-                repareChar = Characters.GetRange(b, num[_currentStep]);
+                repareChar = Characters.GetRange(sum, num[_currentStep]);
 
                 if (_currentStep > 0)
                 {
@@ -329,16 +327,16 @@ public class GameManage_Zhu: SerializedMonoBehaviour
 
     internal void DoRightCheck(Character_Zhu flag)
     {
-        int b = 0;
+        int sum = 0;
 
         for (int i = 0; i < _currentStep; i++)
         {
-            b += num[i];
+            sum += num[i];
         }
 
-        var a = allCharacters.FindIndex((e) => { return e == flag; });                
+        var index = allCharacters.FindIndex((e) => { return e == flag; });                
 
-        player.SetInteger("SetAnim", a + 1 + b);
+        player.SetInteger("SetAnim", index + 1 + sum);
 
         rightCharacter = flag;
 
@@ -363,11 +361,11 @@ public class GameManage_Zhu: SerializedMonoBehaviour
 
     private void init()
     {
-        int d = 0;
+        int sum = 0;
 
         for (int i = 0; i < _currentStep; i++)
         {
-            d += num[i];
+            sum += num[i];
         }
 
         int[] array = new int[num[_currentStep]];//声明容器数量
@@ -395,7 +393,7 @@ public class GameManage_Zhu: SerializedMonoBehaviour
 
         for (int i = 0; i < num[_currentStep]; i++)
         {
-            allCharacters[i].Init(repareChar[temp[i]], CharacterDatas[temp[i] + d].NormalSpritePath);
+            allCharacters[i].Init(repareChar[temp[i]], CharacterDatas[temp[i] + sum].NormalSpritePath);
 
             allCharacters[i].gameObject.SetActive(true);
         }

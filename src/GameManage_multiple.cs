@@ -254,12 +254,12 @@ public class GameManage_multiple : SerializedMonoBehaviour
 
                     }
                 });
-                int num1 = 0;
+                int sum = 0;
                 for (int i = 0; i < _currentStep; i++)
                 {
-                    num1 += num[i];
+                    sum += num[i];
                 }
-                this.repareChar = Characters.GetRange(num1, num[_currentStep]);//获取随机范围等于当前数值的角色。
+                this.repareChar = Characters.GetRange(sum, num[_currentStep]);//获取随机范围等于当前数值的角色。
                 if (_currentStep > 0)
                 {
 
@@ -364,15 +364,15 @@ public class GameManage_multiple : SerializedMonoBehaviour
     internal void DoRightCheck(Character_multiple flag)//选择了正确角色
 
     {
-        int num1 = 0;
+        int sum = 0;
         for (int i = 0; i < _currentStep; i++)
         {
-            num1 += num[i];
+            sum += num[i];
         }
 
         var rightIndex = allCharacters.FindIndex((e) => { return e == flag; });
 
-        player.SetInteger("SetAnim", rightIndex + 1 + num1);
+        player.SetInteger("SetAnim", rightIndex + 1 + sum);
 
         rightCharacter = flag;
 
@@ -408,7 +408,7 @@ public class GameManage_multiple : SerializedMonoBehaviour
         int count = 0;
         int[] arr0;
         int[] arr;
-        int i, flag_;
+        int i, picked;
         for (int h = 0; h < _currentStep; h++)
         {
             count += num[h];
@@ -420,19 +420,19 @@ public class GameManage_multiple : SerializedMonoBehaviour
 
         arr = new int[num[_currentStep]];
         i = 0;
-        flag_ = 0;
+        picked = 0;
         int x = 0;
-        while (flag_ < num[_currentStep])
+        while (picked < num[_currentStep])
         {
 
-            int count1 = num[_currentStep] - flag_;
-            i = UnityEngine.Random.Range(0, count1);//最大值左闭右开区间
+            int remaining = num[_currentStep] - picked;
+            i = UnityEngine.Random.Range(0, remaining);//最大值左闭右开区间
 
             arr[x++] = arr0[i];    //arr数组用于存放随机数
 
-            flag_++;
+            picked++;
 
-            arr0[i] = arr0[count1 - 1];    //交换数据
+            arr0[i] = arr0[remaining - 1];    //交换数据
         }
         for (int h = 0; h < num[_currentStep]; h++)
         {
