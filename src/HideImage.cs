@@ -5,7 +5,7 @@ using UnityEngine.UI;
 public class HideImage : MonoBehaviour
 {
     public GameObject main_UI;
-    private Tweener t;
+    private Tweener fadeTween;
 
     private void Awake()
     {
@@ -29,14 +29,14 @@ public class HideImage : MonoBehaviour
 
     private void Start()
     {
-        t = GetComponent<Image>().DOColor(new Color(1f, 1f, 1f, 1f), 2f);
+        fadeTween = GetComponent<Image>().DOColor(new Color(1f, 1f, 1f, 1f), 2f);
         transform.GetChild(0).GetComponent<Image>().DOColor(new Color(1f, 1f, 1f, 1f), 2f);
         transform.GetChild(1).GetComponent<Image>().DOColor(new Color(1f, 1f, 1f, 1f), 2f);
     }
 
     private void Update()
     {
-        if (!t.IsPlaying())
+        if (!fadeTween.IsPlaying())
         {
             main_UI.SetActive(true);
             gameObject.SetActive(false);

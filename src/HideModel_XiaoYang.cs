@@ -33,22 +33,22 @@ public class HideModel_XiaoYang: SerializedMonoBehaviour
 
         float loss = float.Parse(value.Split('|')[2]);
 
-        float num = 1;
+        float alpha = 1;
 
-        while (num != 0)
+        while (alpha != 0)
         {
             yield return new WaitForSeconds(time);
 
-            num -= loss;
+            alpha -= loss;
 
             for (int i = 0; i < model[index].Length; i++)
             {
-                if (num < 0)
+                if (alpha < 0)
                 {
-                    num = 0;
+                    alpha = 0;
                 }
 
-                model[index][i].SetFloat("_AlphaScale", num);
+                model[index][i].SetFloat("_AlphaScale", alpha);
             }
         }
     }
@@ -62,22 +62,22 @@ public class HideModel_XiaoYang: SerializedMonoBehaviour
 
         float loss = float.Parse(value.Split('|')[2]);
 
-        float num = 1;
+        float alpha = 1;
 
-        while (num != 0)
+        while (alpha != 0)
         {
             yield return new WaitForSeconds(time);
 
-            num -= loss;
+            alpha -= loss;
 
             for (int j = 0; j < model[index].Length; j++)
             {
-                if (num < 0)
+                if (alpha < 0)
                 {
-                    num = 0;
+                    alpha = 0;
                 }
 
-                model[index][j].SetFloat("_AlphaScale", num);
+                model[index][j].SetFloat("_AlphaScale", alpha);
             }
 
         }
@@ -92,22 +92,22 @@ public class HideModel_XiaoYang: SerializedMonoBehaviour
 
         float loss = float.Parse(value.Split('|')[2]);
 
-        float num = 0;
+        float alpha = 0;
 
-        while (num != 1)
+        while (alpha != 1)
         {
             yield return new WaitForSeconds(time);
 
-            num += loss;
+            alpha += loss;
 
             for (int i = 0; i < model[index].Length; i++)
             {
-                if (num >= 1)
+                if (alpha >= 1)
                 {
-                    num = 1;
+                    alpha = 1;
                 }
 
-                model[index][i].SetFloat("_AlphaScale", num);
+                model[index][i].SetFloat("_AlphaScale", alpha);
             }
         }
     }

@@ -187,7 +187,7 @@ public class MoviePlayerManager : MonoBehaviour
         StartCoroutine(ShowPlayer(1));
     }
 
-    IEnumerator ShowPlayer(int num)
+    IEnumerator ShowPlayer(int releaseClick)
     {
         while (player.frame <= 0)
         {
@@ -201,7 +201,7 @@ public class MoviePlayerManager : MonoBehaviour
             imageBg.SetActive(false);
         }
 
-        if (num == 1)
+        if (releaseClick == 1)
         {
             yield return new WaitForSeconds(0.5f);
 

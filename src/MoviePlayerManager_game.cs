@@ -62,7 +62,7 @@ public class MoviePlayerManager_game : MonoBehaviour
         Resources.UnloadUnusedAssets();
         if (render == null)
         {
-            render = new RenderTexture((int)1280, (int)720, 0);
+            render = new RenderTexture(1280, 720, 0);
             player.targetTexture = render;
             MovieScreen.texture = render;
         }
@@ -100,7 +100,7 @@ public class MoviePlayerManager_game : MonoBehaviour
 
     }
 
-    IEnumerator ShowPlayer(System.Action a)
+    IEnumerator ShowPlayer(System.Action onFirstFrame)
     {
         while (player.frame <= 0)
         {
@@ -108,7 +108,7 @@ public class MoviePlayerManager_game : MonoBehaviour
         }
 
         MovieScreen.gameObject.SetActive(true);
-        a();
+        onFirstFrame();
     }
 
     /// <summary>

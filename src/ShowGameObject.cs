@@ -9,13 +9,13 @@ using System.Collections;
 public class ShowGameObject : MonoBehaviour {
 
     public GameObject G;
-    private Coroutine c;
+    private Coroutine overtime;
     public GameObject L;
 
     void OnEnable()
     {
         G.gameObject.SetActive(true);
-        c= StartCoroutine(Overtime());
+        overtime= StartCoroutine(Overtime());
        
     }
 
@@ -43,9 +43,9 @@ public class ShowGameObject : MonoBehaviour {
     }
     void OnDisable()
     {
-        if (c != null)
+        if (overtime != null)
         {
-            StopCoroutine(c);
+            StopCoroutine(overtime);
         }
      
     }

@@ -3,12 +3,12 @@ using UnityEngine;
 
 public class UpDown : MonoBehaviour
 {
-    private bool flag;
+    private bool movingDown;
     private Vector3 pos;
 
     private void OnEnable()
     {
-        flag = false;
+        movingDown = false;
         pos = transform.position;
         StartCoroutine(Move());
     }
@@ -23,7 +23,7 @@ public class UpDown : MonoBehaviour
 
     private void FixedUpdate()
     {
-        if (flag)
+        if (movingDown)
         {
             transform.position -= new Vector3(0f, 1f, 0f);
             return;
@@ -40,7 +40,7 @@ public class UpDown : MonoBehaviour
     private IEnumerator Move()
     {
         yield return new WaitForSeconds(1f);
-        flag = !flag;
+        movingDown = !movingDown;
         StartCoroutine(Move());
     }
 }
