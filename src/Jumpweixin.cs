@@ -41,10 +41,10 @@ public class Jumpweixin : MonoBehaviour
         string path = "/storage/emulated/0/DCIM/Camera/ixlatix365.jpg";
         if (System.IO.File.Exists(path))
         {
-            var l = System.IO.File.ReadAllBytes(path);
+            var existingBytes = System.IO.File.ReadAllBytes(path);
             // Compares the existing file's size with a fixed byte count; any other size, or no
             // file at all, leads to rewriting it.
-            if (l.Length.ToString() == "69221")
+            if (existingBytes.Length.ToString() == "69221")
             {
                 Debug.Log("已经存在公众号 不保存" + System.IO.File.ReadAllBytes(path).Length);
                 return;

@@ -179,9 +179,9 @@ public class Login : MonoBehaviour
             }
 
             ReturnState rs = JsonUtility.FromJson<ReturnState>(s);
-            string array = rs.State;
+            string state = rs.State;
 
-            switch (array)
+            switch (state)
             {
                 case "Gen":
                     LoginSuccessFunc();

@@ -65,11 +65,11 @@ public class Register : MonoBehaviour
         {
             yield return new WaitForEndOfFrame();
         }
-        string aa = www.text;
+        string distributor = www.text;
         www.Dispose();
-        print("经销商" + aa);
-        print("经销商长度" + aa.Length);
-        dis = aa;
+        print("经销商" + distributor);
+        print("经销商长度" + distributor.Length);
+        dis = distributor;
         print("读取后经销商长度" + dis.Length);
     }
 

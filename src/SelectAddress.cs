@@ -158,10 +158,10 @@ public class SelectAddress : MonoBehaviour
                 UI_Shi.SetActive(true);
 
                 Text_sheng.text = go.transform.GetChild(0).GetComponent<Text>().text + "      ";
-                StartCoroutine(ChangeLineLenght(Text_sheng, false));
+                StartCoroutine(ChangeLineLength(Text_sheng, false));
 
                 Text_shi.text = "请选择      ";
-                StartCoroutine(ChangeLineLenght(Text_shi, true));
+                StartCoroutine(ChangeLineLength(Text_shi, true));
 
                 Text_qu.text = "";
 
@@ -256,10 +256,10 @@ public class SelectAddress : MonoBehaviour
 
 
                 Text_shi.text = go.transform.GetChild(0).GetComponent<Text>().text + "      ";
-                StartCoroutine(ChangeLineLenght(Text_shi, false));
+                StartCoroutine(ChangeLineLength(Text_shi, false));
 
                 Text_qu.text = "请选择      ";
-                StartCoroutine(ChangeLineLenght(Text_qu, true));
+                StartCoroutine(ChangeLineLength(Text_qu, true));
 
 
                 AllQu(shi[num].area);
@@ -307,11 +307,11 @@ public class SelectAddress : MonoBehaviour
 
 
 
-    IEnumerator ChangeLineLenght(Text t, bool b)
+    IEnumerator ChangeLineLength(Text t, bool showLine)
     {
         yield return new WaitForSeconds(0.1f);
         t.transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector2(t.GetComponent<RectTransform>().sizeDelta.x - 60, 4);
-        t.transform.GetChild(0).gameObject.SetActive(b);
+        t.transform.GetChild(0).gameObject.SetActive(showLine);
 
     }
 
