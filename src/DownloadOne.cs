@@ -100,7 +100,7 @@ public class DownloadOne : MonoBehaviour
             print("长度:" + s);
             DownloadMessage message = JsonUtility.FromJson<DownloadMessage>(s);
             bundleSize = long.Parse(message.Size);
-            Download.DownloadSize[path + ResourceName] = (float)bundleSize;
+            Download.DownloadSize[path + ResourceName] = bundleSize;
             record.name = path.Replace("|", "/") + ResourceName;
             record.size = bundleSize;
             record.index = index;
@@ -166,13 +166,13 @@ public class DownloadOne : MonoBehaviour
             Download.DownloadProcesPauseFlag[path + ResourceName] = false;
             Web.WebFileManage.Instance.GetFileFunc(Config.GetServerFile + path.Replace("|", "/"), fs, fileForm, (long p) =>
             {
-                Download.DownloadProcess[path + ResourceName] = (float)p;
+                Download.DownloadProcess[path + ResourceName] = p;
                 Download.DownloadProcessFlag[path + ResourceName] = true;
                 if (p != bundleSize && Download.DownloadProcesPauseFlag.ContainsKey(path + ResourceName) && !Download.DownloadProcesPauseFlag[path + ResourceName])
                 {
                     return;
                 }
-                Debug.Log(string.Concat(new object[] { "下载进度完成", p, "--", bundleSize, "--", path, ResourceName }));
+                Debug.Log("下载进度完成" + p + "--" + bundleSize + "--" + path + ResourceName);
             }, () =>
             {
                 Download.DownloadProcessFlag[path + ResourceName] = false;
@@ -180,7 +180,7 @@ public class DownloadOne : MonoBehaviour
                 {
                     Download.DownloadNow.Clear();
                     Download.DownloadWait.Clear();
-                    BookShow.Instance.ldm_dic[record.name] = (float)record.size;
+                    BookShow.Instance.ldm_dic[record.name] = record.size;
                     go.GetComponent<CurrentBookKe>().Content.transform.GetChild(int.Parse(index.Split('|')[2])).GetComponent<CurrentBookNei>().ChangeState(true, int.Parse(index.Split('|')[3]));
                     if (!isTips)
                     {
@@ -217,7 +217,7 @@ public class DownloadOne : MonoBehaviour
                 {
                     go.GetComponent<CurrentBookKe>().Content.transform.GetChild(int.Parse(index.Split('|')[2])).GetComponent<CurrentBookNei>().SingleXia(int.Parse(index.Split('|')[3]));
                 }
-                BookShow.Instance.ldm_dic[record.name] = (float)record.size;
+                BookShow.Instance.ldm_dic[record.name] = record.size;
                 GameObject centre = GameObject.Find("下载中心UI");
                 if (centre != null && centre.activeSelf && centre.GetComponent<DownloadCentre>().tao_index == index_Tao && centre.GetComponent<DownloadCentre>().ce_index == index_Ce)
                 {
@@ -245,7 +245,7 @@ public class DownloadOne : MonoBehaviour
             if (fs != null) //文件信息返回后才开始写入
             {
                 fs.Close();
-                BookShow.Instance.ldm_dic[record.name] = (float)record.size;
+                BookShow.Instance.ldm_dic[record.name] = record.size;
             }
             Download.DownloadProcessFlag[path + ResourceName] = false;
             Download.DownloadNow.Remove(index);

@@ -100,12 +100,12 @@ public class ResourceMessage : MonoBehaviour
             File.Delete(Config.GetLocationResource + path);
         }
 
-        int x = path.LastIndexOf('/');//截取路径
-        string str1 = path.Substring(0, x);
-        string str2 = ChineseAndPinyin.Get(path.Substring(x).Replace(".zip", ""));
-        if (Directory.Exists(Config.GetLocationResourceJie + str1 + str2))
+        int slashIndex = path.LastIndexOf('/');//截取路径
+        string archiveFolder = path.Substring(0, slashIndex);
+        string pinyinFolder = ChineseAndPinyin.Get(path.Substring(slashIndex).Replace(".zip", ""));
+        if (Directory.Exists(Config.GetLocationResourceJie + archiveFolder + pinyinFolder))
         {
-            Directory.CreateDirectory(Config.GetLocationResourceJie + str1 + str2).Delete(true);
+            Directory.CreateDirectory(Config.GetLocationResourceJie + archiveFolder + pinyinFolder).Delete(true);
         }
 
         DeleteDownInfo(path);

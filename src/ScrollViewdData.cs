@@ -23,9 +23,9 @@ public class ScrollViewdData : MonoBehaviour
     {
     }
 
-    public void GetIndex(Vector3 v3_1, Vector3 v3_2, int i)
+    public void GetIndex(Vector3 centerWaiPosition, Vector3 centerNaiPosition, int i)
     {
-        if (Vector3.Distance(v3_1, v3_2) < 160f)
+        if (Vector3.Distance(centerWaiPosition, centerNaiPosition) < 160f)
         {
             Config.index = i;
         }

@@ -95,26 +95,23 @@ public class ThreadManager : MonoBehaviour
         // extracts it in one thread; any other index does nothing.
         if (index == 0 || index == 2)
         {
-            // newList is the same ArrayList, not a copy; the workers receive list itself.
-            var newList = list;
-
             // Expected layout: slot 0 is the lesson path with '|' between folders, slot 1 an int
             // index into BookKe.Content, slot 2 the BookKe. Any other types make these casts
             // throw.
-            var newStr = (string)newList[0];
-            var newInt = (int)newList[1];
-            BookKe newB = (BookKe)newList[2];
+            var lessonPath = (string)list[0];
+            var contentIndex = (int)list[1];
+            BookKe bookKe = (BookKe)list[2];
 
             // For a path "A|B" and a lesson named "L", appending "|" and replacing every "|" with
             // "/" gives "A/B/", so the archive opened is GetLocationResource + "A/B/L.zip". The
             // using block closes it once counting is done; the workers rebuild the same path
             // themselves.
-            using (ZipFile t_zip = new ZipFile(Config.GetLocationResource + (newStr + "|").Replace("|", "/") + newB.Content[newInt].Name + ".zip"))
+            using (ZipFile t_zip = new ZipFile(Config.GetLocationResource + (lessonPath + "|").Replace("|", "/") + bookKe.Content[contentIndex].Name + ".zip"))
             {
                 // SelectEntries("*", "Num") picks every entry inside the archive folder "Num";
                 // that count becomes fileNum, the number of parts and of workers.
-                var list2 = t_zip.SelectEntries("*", "Num");
-                fileNum = list2.Count;
+                var partEntries = t_zip.SelectEntries("*", "Num");
+                fileNum = partEntries.Count;
                 // Worker i runs uas[i], so with fileNum 3, methods 1, 2 and 3 run. fileNum must
                 // not exceed 20, the length of uas. With fileNum 0 nothing is queued, Progress
                 // never runs and no panel opens.
@@ -600,8 +597,8 @@ public class ThreadManager : MonoBehaviour
     /// 线程进度实现
     /// </summary>
     /// <param name="jieYaI">当前调用单位下标</param>
-    /// <param name="jiaYaS">单位表示</param>
-    public void Progress(int jieYaI, string jiaYaS)
+    /// <param name="jieYaS">单位表示</param>
+    public void Progress(int jieYaI, string jieYaS)
     {
         // Runs once per finished part. With fileNum 3, three calls take num to 1, 2 and then 3,
         // and only the third passes the check below.
@@ -617,7 +614,7 @@ public class ThreadManager : MonoBehaviour
                 wait.transform.GetChild(0).gameObject.SetActive(false);
                 // path, still in '|' form, is set and LoadAllClips is called before the RenZi
                 // child is activated, so the clips are requested for the new lesson.
-                studyContent.transform.GetChild(0).GetComponent<RenZi>().path = jiaYaS;//调用背诵函数
+                studyContent.transform.GetChild(0).GetComponent<RenZi>().path = jieYaS;//调用背诵函数
                 studyContent.transform.GetChild(0).GetComponent<RenZi>().LoadAllClips();
                 studyContent.transform.GetChild(0).gameObject.SetActive(true);
             }
@@ -625,7 +622,7 @@ public class ThreadManager : MonoBehaviour
             {
                 wait.transform.GetChild(0).gameObject.SetActive(false);
                 // YueDu only receives its path before activation; no load call is made here.
-                studyContent.transform.GetChild(2).GetComponent<YueDu>().path = jiaYaS;
+                studyContent.transform.GetChild(2).GetComponent<YueDu>().path = jieYaS;
                 studyContent.transform.GetChild(2).gameObject.SetActive(true);
             }
         }
@@ -634,14 +631,14 @@ public class ThreadManager : MonoBehaviour
     /// 线程进度实现
     /// </summary>
     /// <param name="jieYaI">当前调用单位下标</param>
-    /// <param name="jiaYaS">单位表示</param>
-    public void WaitLoading(int jieYaI, string jiaYaS)
+    /// <param name="jieYaS">单位表示</param>
+    public void WaitLoading(int jieYaI, string jieYaS)
     {
         // Only content index 1 opens child 1 (YouXi); other indexes return without showing
         // anything, and the spinner is left as it is.
         if (jieYaI == 1)
         {
-            studyContent.transform.GetChild(1).GetComponent<YouXi>().path = jiaYaS;
+            studyContent.transform.GetChild(1).GetComponent<YouXi>().path = jieYaS;
             studyContent.transform.GetChild(1).gameObject.SetActive(true);
         }
     }

@@ -57,9 +57,9 @@ namespace Lannera.Script
                 {
                     zipFile.AlternateEncoding = Encoding.UTF8;
                     zipFile.AlternateEncodingUsage = Ionic.Zip.ZipOption.AsNecessary;
-                    foreach (var VARIABLE in targetFileName)
+                    foreach (var fileName in targetFileName)
                     {
-                        zipFile.AddFile(VARIABLE).Password = password != "" ? password : null;
+                        zipFile.AddFile(fileName).Password = password != "" ? password : null;
                     }
 
                     zipFile.Save();
