@@ -44,11 +44,11 @@ public class SMSManager:MonoBehaviour,SMSSDKHandler
         // action是请求触发的动作，resp是服务器返回的信息  请求成功回调处理
         switch ((ActionType)action)
         {
-            case ActionType.GetVerificationCode: //获取短信验证码的返回值
+            case ActionType.GetCode: //获取短信验证码的返回值
                 Debug.Log("验证码发送成功");
                 SendVerificationCallBack?.Invoke();//发送成功回调
                 break;
-            case ActionType.CommitVerificationCode://验证码提交成功
+            case ActionType.CommitCode://验证码提交成功
                 Debug.Log("验证成功");
                 if (code==1)
                 {
@@ -86,7 +86,7 @@ public class SMSManager:MonoBehaviour,SMSSDKHandler
     //发送验证码
     public  void SendVerificationCode(string phoneNumber)
     {
-        smssdk.getCode(CodeType.SMS, phoneNumber, "86", "");
+        smssdk.getCode(CodeType.TextCode, phoneNumber, "86", "");
     }
     //提交验证码
     public  void CommitVerificationCode(string phoneNumber, string verificationCode)

@@ -7,8 +7,8 @@ using UnityEngine;
 
 namespace cn.SMSSDK.Unity
 {
-    public enum CodeType { SMS }
-    public enum ActionType { GetVerificationCode = 1, CommitVerificationCode = 2 }
+    public enum CodeType { TextCode }
+    public enum ActionType { GetCode = 1, CommitCode = 2 }
 
     public interface SMSSDKHandler
     {
@@ -37,12 +37,12 @@ namespace cn.SMSSDK.Unity
             string code = random.Next(1000, 10000).ToString();
             SentCodes[phoneNumber] = code;
             Debug.Log("SMS to " + phoneNumber + ": 验证码 " + code);
-            Answer(h => h.onComplete((int)ActionType.GetVerificationCode, "sent"));
+            Answer(h => h.onComplete((int)ActionType.GetCode, "sent"));
         }
 
         public void commitCode(string phoneNumber, string zone, string code)
         {
-            const int action = (int)ActionType.CommitVerificationCode;
+            const int action = (int)ActionType.CommitCode;
             if (SentCodes.TryGetValue(phoneNumber, out var sent) && sent == code)
                 Answer(h => h.onComplete(action, "verified"));
             else
