@@ -28,7 +28,7 @@ public class CurrentBookKe : MonoBehaviour
     public bool isErbuy;
     public Button Button_Buy;
     public GameObject fkk_UI;
-    Tweener t1;
+    Tweener fadeTween;
     string nametao;
     uint nameI;
 
@@ -41,20 +41,20 @@ public class CurrentBookKe : MonoBehaviour
     {
     }
 
-    bool Doweenflag = true;
+    bool Dotweenflag = true;
 
     public void Fkk_function()
     {
-        if (Doweenflag == true)
+        if (Dotweenflag == true)
         {
-            Doweenflag = false;
+            Dotweenflag = false;
             fkk_UI.SetActive(true);
-            t1 = fkk_UI.GetComponent<Image>().DOColor(new Color32(255, 255, 255, 0), 3)
+            fadeTween = fkk_UI.GetComponent<Image>().DOColor(new Color32(255, 255, 255, 0), 3)
                         .OnComplete(() =>
                         {
                             fkk_UI.SetActive(false);
                             fkk_UI.GetComponent<Image>().color = new Color32(255, 255, 255, 255);
-                            Doweenflag = true;
+                            Dotweenflag = true;
                         });
         }
     }
@@ -188,10 +188,10 @@ public class CurrentBookKe : MonoBehaviour
 
     public void Back()
     {
-        t1.Pause();
+        fadeTween.Pause();
         fkk_UI.SetActive(false);
         fkk_UI.GetComponent<Image>().color = new Color32(255, 255, 255, 255);
-        Doweenflag = true;
+        Dotweenflag = true;
         Resources.UnloadUnusedAssets();
 
     }

@@ -64,25 +64,25 @@ public class CurrentBookNei : MonoBehaviour
         }
     }
 
-    public void SingleSuo(int kk)
+    public void SingleSuo(int index)
     {
-        DestroyImmediate(Icons[kk].transform.GetChild(0).gameObject);
-        Instantiate(neirong[kk][0], Icons[kk].transform);
+        DestroyImmediate(Icons[index].transform.GetChild(0).gameObject);
+        Instantiate(neirong[index][0], Icons[index].transform);
     }
 
-    public void SingleJie(int ii)
+    public void SingleJie(int index)
     {
-        DestroyImmediate(Icons[ii].transform.GetChild(0).gameObject);
-        Instantiate(neirong[ii][1], Icons[ii].transform);
+        DestroyImmediate(Icons[index].transform.GetChild(0).gameObject);
+        Instantiate(neirong[index][1], Icons[index].transform);
 
         this.transform.GetChild(1).gameObject.SetActive(false);
         this.transform.GetChild(0).GetComponent<Text>().text = bke.Name;
         this.transform.GetChild(0).gameObject.SetActive(true);
     }
 
-    public void SingleXia(int jj)
+    public void SingleXia(int index)
     {
-        if (jj == 0)
+        if (index == 0)
         {
             if (!isRZ)
             {
@@ -93,7 +93,7 @@ public class CurrentBookNei : MonoBehaviour
             Instantiate(neirong[0][2], Icons[0].transform);
             GetRawImageRZ();
         }
-        else if (jj == 1)
+        else if (index == 1)
         {
             if (!isYY)
             {
@@ -644,9 +644,9 @@ public class CurrentBookNei : MonoBehaviour
         {
             Resources.UnloadUnusedAssets();
 
-            FileCtrl f2 = new FileCtrl(Config.GetLocationBookIcon + _bookIcon + "/", _textureName + ".png");
-            Byte[] data = f2.Read();
-            f2.Close();
+            FileCtrl file = new FileCtrl(Config.GetLocationBookIcon + _bookIcon + "/", _textureName + ".png");
+            Byte[] data = file.Read();
+            file.Close();
 
             Texture2D texture = new Texture2D(0, 0);
             ImageConversion.LoadImage(texture, data);
@@ -712,9 +712,9 @@ public class CurrentBookNei : MonoBehaviour
         {
             Resources.UnloadUnusedAssets();
 
-            FileCtrl f2 = new FileCtrl(Config.GetLocationBookIcon + _bookIcon + "/", _textureName + ".png");
-            Byte[] data = f2.Read();
-            f2.Close();
+            FileCtrl file = new FileCtrl(Config.GetLocationBookIcon + _bookIcon + "/", _textureName + ".png");
+            Byte[] data = file.Read();
+            file.Close();
 
             Texture2D texture = new Texture2D(0, 0);
             ImageConversion.LoadImage(texture, data);
@@ -778,9 +778,9 @@ public class CurrentBookNei : MonoBehaviour
         {
             Resources.UnloadUnusedAssets();
 
-            FileCtrl f2 = new FileCtrl(Config.GetLocationBookIcon + _bookIcon + "/", _textureName + ".png");
-            Byte[] data = f2.Read();
-            f2.Close();
+            FileCtrl file = new FileCtrl(Config.GetLocationBookIcon + _bookIcon + "/", _textureName + ".png");
+            Byte[] data = file.Read();
+            file.Close();
 
             Texture2D texture = new Texture2D(0, 0);
             ImageConversion.LoadImage(texture, data);

@@ -153,20 +153,20 @@ public class RenZi : MonoBehaviour
     {
         string zipath = Path.Combine(Config.GetLocationResourceJie, path.Replace("|", "/") + "/RenZi/", "ZiData.txt");
         string viopath = Path.Combine(Config.GetLocationResourceJie, path.Replace("|", "/") + "/RenZi/", "VideoData.txt");
-        FileInfo file1 = new FileInfo(zipath);
-        FileInfo file2 = new FileInfo(viopath);
-        string s1 = "";
-        string s2 = "";
-        if (file1.Exists && file2.Exists)
+        FileInfo ziFile = new FileInfo(zipath);
+        FileInfo videoFile = new FileInfo(viopath);
+        string ziText = "";
+        string videoText = "";
+        if (ziFile.Exists && videoFile.Exists)
         {
-            StreamReader sr1 = new StreamReader(zipath);
-            StreamReader sr2 = new StreamReader(viopath);
-            s1 = sr1.ReadToEnd();
-            s2 = sr2.ReadToEnd();
-            ziS = s1.Split('|');
-            videoS = s2.Split('|');
-            sr1.Close();
-            sr2.Close();
+            StreamReader ziReader = new StreamReader(zipath);
+            StreamReader videoReader = new StreamReader(viopath);
+            ziText = ziReader.ReadToEnd();
+            videoText = videoReader.ReadToEnd();
+            ziS = ziText.Split('|');
+            videoS = videoText.Split('|');
+            ziReader.Close();
+            videoReader.Close();
         }
     }
 
@@ -176,33 +176,33 @@ public class RenZi : MonoBehaviour
         ClearObjsInCreator(list_UI.gameObject);
         for (int i = index; i < length; i++)
         {
-            string s = ziS[i].Substring(0, 1);
-            GameObject g = Instantiate(Prefab_Zi, list_UI);
-            g.name = s;
-            g.transform.GetChild(0).GetComponent<Text>().text = s;
+            string zi = ziS[i].Substring(0, 1);
+            GameObject ziObj = Instantiate(Prefab_Zi, list_UI);
+            ziObj.name = zi;
+            ziObj.transform.GetChild(0).GetComponent<Text>().text = zi;
 
-            int tt = i;
-            g.GetComponent<Button>().onClick.AddListener(() =>
+            int ziIndex = i;
+            ziObj.GetComponent<Button>().onClick.AddListener(() =>
             {
                 if (full_UI.activeSelf)
                 {
-                    if (CaiTu.sprite.name == videoS[tt] + "IconC" || CaiTu.sprite.name == videoS[tt] + "IconH")
+                    if (CaiTu.sprite.name == videoS[ziIndex] + "IconC" || CaiTu.sprite.name == videoS[ziIndex] + "IconH")
                     {
-                        full_UI.GetComponent<AudioSource>().clip = ab.LoadAsset<AudioClip>( videoS[tt] + "Clip");
+                        full_UI.GetComponent<AudioSource>().clip = ab.LoadAsset<AudioClip>( videoS[ziIndex] + "Clip");
                         full_UI.GetComponent<AudioSource>().Play();
                     }
                     else
                     {
-                        full_UI.GetComponent<AudioSource>().clip = ab.LoadAsset<AudioClip>(videoS[tt] + "Clip");
+                        full_UI.GetComponent<AudioSource>().clip = ab.LoadAsset<AudioClip>(videoS[ziIndex] + "Clip");
                         full_UI.GetComponent<AudioSource>().Play();
 
-                        GetCaiTu(videoS[tt] + "IconC", videoS[tt]);
+                        GetCaiTu(videoS[ziIndex] + "IconC", videoS[ziIndex]);
                     }
 
                 }
                 else
                 {
-                    PlayVideo(videoS[tt]);
+                    PlayVideo(videoS[ziIndex]);
                 }
               
 
@@ -222,12 +222,12 @@ public class RenZi : MonoBehaviour
     public void ClickNext()
     {
         int count = ziS.Length / 9;
-        int c = ziS.Length % 9;
-        print(string.Format("至少有{0}页,余数{1}", count, c));
+        int remainder = ziS.Length % 9;
+        print(string.Format("至少有{0}页,余数{1}", count, remainder));
         if (next_UI.GetComponent<Image>().sprite.name == "right")
         {
             index_Ye++;
-            if (index_Ye == count || (c == 0 && index_Ye == count - 1))
+            if (index_Ye == count || (remainder == 0 && index_Ye == count - 1))
             {
                 next_UI.GetComponent<Image>().sprite = Resources.Load<Sprite>("left");
                 CreateZiButton(index_Ye * 9, ziS.Length);

@@ -74,25 +74,25 @@ namespace LuaTest
 			if (this.luaScript != null)
 			{
 				this.scriptEnv = LuaObject.luaEnv.NewTable();
-				LuaTable luaTable = LuaObject.luaEnv.NewTable();
+				LuaTable metaTable = LuaObject.luaEnv.NewTable();
 				// Unknown names fall through to Lua globals, while the script's own top-level
 				// assignments stay in scriptEnv, so scripts on different objects keep separate
 				// functions.
-				luaTable.Set<string, LuaTable>("__index", LuaObject.luaEnv.Global);
-				this.scriptEnv.SetMetaTable(luaTable);
-				luaTable.Dispose();
+				metaTable.Set<string, LuaTable>("__index", LuaObject.luaEnv.Global);
+				this.scriptEnv.SetMetaTable(metaTable);
+				metaTable.Dispose();
 				this.scriptEnv.Set<string, LuaBehaviour>("self", this);
-				foreach (AllGameObject allGameObject in this.allGameObject)
+				foreach (AllGameObject gameObjectEntry in this.allGameObject)
 				{
-					this.scriptEnv.Set<string, GameObject>(allGameObject.name, allGameObject.gObject);
+					this.scriptEnv.Set<string, GameObject>(gameObjectEntry.name, gameObjectEntry.gObject);
 				}
-				foreach (ModelAudioClip modelAudioClip in this.modelAudioClip)
+				foreach (ModelAudioClip clipEntry in this.modelAudioClip)
 				{
-					this.scriptEnv.Set<string, AudioClip>(modelAudioClip.name, modelAudioClip.audioClip);
+					this.scriptEnv.Set<string, AudioClip>(clipEntry.name, clipEntry.audioClip);
 				}
-				foreach (ModelMaterial modelMaterial in this.modelMaterial)
+				foreach (ModelMaterial materialEntry in this.modelMaterial)
 				{
-					this.scriptEnv.Set<string, Material>(modelMaterial.name, modelMaterial.material);
+					this.scriptEnv.Set<string, Material>(materialEntry.name, materialEntry.material);
 				}
 				// Runs after the names are set so top-level script code can use them, and before
 				// the lookups below, which read the functions it defines.
